@@ -160,7 +160,7 @@ public class FlurryManager : MonoBehaviour {
 	private bool _storeSessionBoughtSomething = false;
 	private bool _storeSessionBoughtIAP = false;
 	
-	private GameManager.State _gameCurrentState = GameManager.State.PRE_LOADING;
+	private GameManager.State _gameCurrentState = GameManager.State.INTRO;
 	private int _gameStateStartTime = 0;
 	
 	private float _gameCombatStartHealth = 0f;

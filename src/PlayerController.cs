@@ -512,8 +512,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
         ModelBody = Model.transform.Find("body");
         ModelHead = ModelSpawner.ModelHeadInstance.transform;
         ModelSword = ModelSpawner.ModelRightHandInstance.transform;
-        // ModelSword and ModelShield both take the right-hand instance.
-        ModelShield = ModelSpawner.ModelRightHandInstance.transform;
+        ModelShield = ModelSpawner.ModelLeftHandInstance.transform;
         ModelLeftHandNode = ModelSpawner.GetLeftHandNode();
         ModelRightHandNode = ModelSpawner.GetRightHandNode();
         AnimationUtil = Model.GetComponent<AnimationUtil>();
@@ -1153,13 +1152,11 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
                         if (newHealthPotion > 0)
                         {
-                            // HP is set to maximum before the event is raised, so the difference
-                            // value passed to the event is always 0.
                             _playerConfig.Stats.Hp = _playerConfig.Stats.BaseHp;
                             // Unlike the other calls here, the potion events below are invoked
                             // without a null check, so they must be subscribed before any potion
                             // is used.
-                            EventHandleHealthPotion(_potionSystem.HealthPotionCurrentTimmer, _potionSystem.HealthMaxTimmer, (int)(_playerConfig.Stats.BaseHp - _playerConfig.Stats.Hp), true);
+                            EventHandleHealthPotion(_potionSystem.HealthPotionCurrentTimmer, _potionSystem.HealthMaxTimmer, _potionSystem.HealthPotionQuantity, true);
                             if (EventHitPointsChanged != null) EventHitPointsChanged(_playerConfig.Stats.Hp, _playerConfig.Stats.BaseHp, CombatEnums.AttackType.Strong);
 
                             EventHealthPotion(); // particle

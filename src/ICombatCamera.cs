@@ -1,0 +1,4 @@
+public interface ICombatCamera {
+
+    void StartVictoryTransition();
+}

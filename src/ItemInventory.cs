@@ -1,0 +1,6 @@
+public class ItemInventory {
+
+    public ItemData ItemData { get; set; }
+    public int Amount { get; set; }
+    public bool Equipped { get; set; }
+}

@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The store list in its order, narrowed to a category when one is chosen, with the entry in focus,
+/// the offer shown and the player's currencies.
+/// </summary>
+public class StoreController : MonoBehaviour {
+
+    public UIButton _btnBack;
+    public UIButton _btnStats;
+
+    public System.Action EventGoToLeagueMenu;
+    public System.Action EventGoToEnemySelection;
+    public System.Action EventPlayerStats;
+
+    private PlayerProfile _playerProfile;
+    private StoreDatabase _storeDatabase;
+    private string _background;
+    private bool _tournamentEnd;
+    private List<StoreData> _list = new List<StoreData>();
+    private string _category = string.Empty;
+    private StoreData _focused;
+    private StoreData _offer;
+    private int _softCurrency;
+    private int _hardCurrency;
+
+    public List<StoreData> List {
+        get { return _list; }
+    }
+
+    public string Category {
+        get { return _category; }
+    }
+
+    public StoreData Focused {
+        get { return _focused; }
+    }
+
+    public StoreData Offer {
+        get { return _offer; }
+    }
+
+    public int SoftCurrency {
+        get { return _softCurrency; }
+    }
+
+    public int HardCurrency {
+        get { return _hardCurrency; }
+    }
+
+    public void Awake() {
+        Utils.AddTapDelegate(_btnBack, BackKey);
+        Utils.AddTapDelegate(_btnStats, delegate {
+            if (EventPlayerStats != null) EventPlayerStats();
+        });
+    }
+
+    public void Init(PlayerProfile playerProfile, StoreDatabase storeDatabase, string background, bool tournamentEnd) {
+        _playerProfile = playerProfile;
+        _storeDatabase = storeDatabase;
+        _background = background;
+        _tournamentEnd = tournamentEnd;
+        PlayerStatsChanged();
+        DecideOffer();
+        RefreshList();
+    }
+
+    public void SetInitialItem(string itemId) {
+        foreach (StoreData entry in _list) {
+            if (entry.ItemData.Id == itemId) {
+                _focused = entry;
+                return;
+            }
+        }
+    }
+
+    public void SetInitialCategory(string categoryId) {
+        if (categoryId != string.Empty) {
+            _category = categoryId;
+            RefreshList();
+            _focused = _list.Count > 0 ? _list[0] : null;
+        }
+    }
+
+    /// <summary>Subscriptions the player already has are not offered again.</summary>
+    public void RefreshList() {
+        _list = _storeDatabase.Where(
+            i => i.VisibleOnStore && (_category == string.Empty || i.Category == _category) && !IsSubscribed(i)).OrderBy(
+                i => i.Order).ToList();
+    }
+
+    public void PlayerStatsChanged() {
+        _softCurrency = _playerProfile.CurrentSoftCurrency;
+        _hardCurrency = _playerProfile.CurrentHardCurrency;
+    }
+
+    /// <summary>A subscription the player lacks when subscriptions are sold, else a currency pack.</summary>
+    public void DecideOffer() {
+        _offer = null;
+        foreach (StoreData entry in _storeDatabase.OrderBy(i => i.Order)) {
+            if (entry.ItemData is ItemSubscription && GWallet.IsSubscriptionAvailable() && !IsSubscribed(entry)) {
+                _offer = entry;
+                return;
+            }
+            if (entry.ItemData is ItemCurrency && _offer == null) {
+                _offer = entry;
+            }
+        }
+    }
+
+    private bool IsSubscribed(StoreData entry) {
+        ItemSubscription subscription = entry.ItemData as ItemSubscription;
+        return subscription != null && GWallet.isSubscriberToPlan(subscription.SubscriptionID);
+    }
+
+    /// <summary>Back to enemy selection while a tournament is under way, else to the league menu.</summary>
+    public void BackKey() {
+        LeagueManager leagueManager = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
+        if (leagueManager.IsUnfinishedTournament()) {
+            if (EventGoToEnemySelection != null) EventGoToEnemySelection();
+        }
+        else {
+            if (EventGoToLeagueMenu != null) EventGoToLeagueMenu();
+        }
+    }
+}

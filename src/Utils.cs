@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public static class Utils {
+
+    public static void ResetXform(Transform t) {
+        t.localPosition = Vector3.zero;
+        t.localRotation = Quaternion.identity;
+        t.localScale = new Vector3(1f, 1f, 1f);
+    }
+
+    /// <summary>Runs the action when the button is tapped.</summary>
+    public static void AddTapDelegate(UIButton button, System.Action onTap) {
+        button.AddInputDelegate(delegate(ref POINTER_INFO ptr) {
+            if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) {
+                onTap();
+            }
+        });
+    }
+
+    public static iPhoneGeneration GetIphoneGeneration() {
+        return iPhone.generation;
+    }
+}

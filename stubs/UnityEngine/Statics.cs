@@ -1,0 +1,222 @@
+// Engine stand-in: the static engine services the game calls (Debug, Time, Application,
+// SystemInfo, Shader, QualitySettings, Input, iPhone), answering for the stand-in device and the
+// frames the host steps.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+namespace UnityEngine {
+
+    public static class Debug {
+
+        internal static bool _isDebugBuild;
+
+        public static bool isDebugBuild {
+            get { return _isDebugBuild; }
+        }
+
+        public static void Log(object message) {
+            Console.WriteLine(message);
+        }
+
+        public static void LogWarning(object message) {
+            Console.WriteLine("Warning: " + message);
+        }
+
+        public static void LogError(object message) {
+            Console.WriteLine("Error: " + message);
+        }
+
+        public static void LogError(object message, Object context) {
+            Console.WriteLine("Error: " + message + " [" + context + "]");
+        }
+    }
+
+    public static class Time {
+
+        private static Stopwatch _clock = Stopwatch.StartNew();
+        internal static float _deltaTime;
+        internal static float _unscaledDeltaTime;
+        internal static float _time;
+        internal static int _frameCount;
+        private static float _timeScale = 1f;
+
+        public static float realtimeSinceStartup {
+            get { return (float)_clock.Elapsed.TotalSeconds; }
+        }
+
+        public static float deltaTime {
+            get { return _deltaTime; }
+        }
+
+        public static float unscaledDeltaTime {
+            get { return _unscaledDeltaTime; }
+        }
+
+        public static float time {
+            get { return _time; }
+        }
+
+        public static int frameCount {
+            get { return _frameCount; }
+        }
+
+        public static float timeScale {
+            get { return _timeScale; }
+            set { _timeScale = value; }
+        }
+    }
+
+    public enum RuntimePlatform {
+        OSXEditor,
+        WindowsEditor,
+        IPhonePlayer,
+        Android
+    }
+
+    public static class Application {
+
+        public static RuntimePlatform platform {
+            get { return RuntimePlatform.Android; }
+        }
+
+        public static bool isLoadingLevel {
+            get { return Engine.IsLoadingLevel(); }
+        }
+
+        public static void LoadLevel(string name) {
+            Engine.QueueLevel(name, false);
+        }
+
+        public static void LoadLevelAdditive(string name) {
+            Engine.QueueLevel(name, true);
+        }
+
+        public static void Quit() {
+            Engine.Quit();
+        }
+    }
+
+    public static class SystemInfo {
+
+        public static string deviceModel {
+            get { return AndroidDevice.deviceModel; }
+        }
+
+        public static string graphicsDeviceName {
+            get { return AndroidDevice.graphicsDeviceName; }
+        }
+
+        public static string operatingSystem {
+            get { return AndroidDevice.operatingSystem; }
+        }
+    }
+
+    public sealed class Shader {
+
+        private static int _globalMaximumLOD = int.MaxValue;
+
+        public static int globalMaximumLOD {
+            get { return _globalMaximumLOD; }
+            set { _globalMaximumLOD = value; }
+        }
+    }
+
+    public sealed class QualitySettings {
+
+        private static int _antiAliasing;
+
+        public static int antiAliasing {
+            get { return _antiAliasing; }
+            set { _antiAliasing = value; }
+        }
+    }
+
+    public enum KeyCode {
+        None,
+        Return,
+        Escape,
+        Pause,
+        Menu
+    }
+
+    public enum TouchPhase {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch {
+
+        internal Vector2 _position;
+        internal TouchPhase _phase;
+
+        public Vector2 position {
+            get { return _position; }
+        }
+
+        public TouchPhase phase {
+            get { return _phase; }
+        }
+    }
+
+    /// <summary>
+    /// Keys pressed or released this frame, and the touches of this frame, as the host gives them.
+    /// Key names are compared without case, and a KeyCode by its name.
+    /// </summary>
+    public static class Input {
+
+        internal static HashSet<string> _down = new HashSet<string>();
+        internal static HashSet<string> _up = new HashSet<string>();
+        internal static HashSet<string> _held = new HashSet<string>();
+        internal static List<Touch> _touches = new List<Touch>();
+
+        public static bool GetKeyDown(string name) {
+            return _down.Contains(name.ToLowerInvariant());
+        }
+
+        public static bool GetKeyUp(string name) {
+            return _up.Contains(name.ToLowerInvariant());
+        }
+
+        public static bool GetKey(string name) {
+            return _held.Contains(name.ToLowerInvariant());
+        }
+
+        public static bool GetKeyDown(KeyCode key) {
+            return GetKeyDown(key.ToString());
+        }
+
+        public static bool GetKeyUp(KeyCode key) {
+            return GetKeyUp(key.ToString());
+        }
+
+        public static int touchCount {
+            get { return _touches.Count; }
+        }
+
+        public static Touch GetTouch(int index) {
+            return _touches[index];
+        }
+    }
+
+    public enum iPhoneGeneration {
+        Unknown,
+        iPhone3GS,
+        iPhone4,
+        iPhone4S,
+        iPhone5,
+        iPad2Gen,
+        iPad3Gen
+    }
+
+    public static class iPhone {
+
+        /// <summary>The stand-in device is an Android phone, which has no iOS generation.</summary>
+        public static iPhoneGeneration generation {
+            get { return iPhoneGeneration.Unknown; }
+        }
+    }
+}

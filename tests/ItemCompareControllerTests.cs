@@ -1,0 +1,34 @@
+using UnityEngine;
+using Xunit;
+
+public class ItemCompareControllerTests : GameTest {
+
+    [Fact]
+    public void ComparesTheEquippedWeaponWithAStoreOneAndCloses() {
+        StartAtLeagueMenu();
+        Game.GotoState(GameManager.State.STORE);
+        RunUntilState(GameManager.State.STORE);
+        ItemCompareController compare = Find<ItemCompareController>("ItemCompare");
+        MeshRenderer frame = Find<MeshRenderer>("CompareFrame");
+        Assert.False(frame.enabled);
+        StoreData drusus = Game.ItemDatabase.GetItem("WeaponDrusus").StoreData[0];
+        int closed = 0;
+        compare.EventCloseCompare = delegate { closed++; };
+
+        compare.Init(Profile.GetItemEquipped(ItemEquippable.EquipType.Weapon), drusus, Profile);
+        Frames(1);
+
+        ItemCardController equipped = compare.transform.Find("CompareWindow/EquippedCardPivot").GetChild(0).GetComponent<ItemCardController>();
+        Assert.Equal("Gladius", equipped.Title);
+        Assert.Equal(20f, equipped.Score);
+        Assert.True(equipped.Owned && equipped.Standalone);
+        Assert.Equal("Drusus Blade", compare.StoreCard.Title);
+        Assert.Equal("300 SC", compare.StoreCard.Price);
+        Assert.False(compare.StoreCard.Owned);
+        Assert.True(frame.enabled);
+        Assert.Equal("WeaponDrusus_SC", LastEvent("Store_Item_Compare").Parameters["Item"]);
+
+        Tap("CompareClose");
+        Assert.Equal(1, closed);
+    }
+}
