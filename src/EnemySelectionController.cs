@@ -14,7 +14,7 @@ public class EnemySelectionController : MonoBehaviour {
     public UIButton _btnSuggestedItem;
     public UIButton _btnOptions;
     public EnemySelectionCamera _camera;
-    public IdleCameraBehaviour.IdleConfig _idleConfig;
+    public IdleCameraBehaviour.IdleConfig _idleConfig = new IdleCameraBehaviour.IdleConfig();
     public string _storeCategory = "Potions";
 
     public System.Action<int> EventOnCombatSelected;

@@ -39,7 +39,7 @@ public abstract class GameTest : IDisposable {
         Console.SetOut(_console);
         string[] errors = EngineHost.Errors.ToArray();
         EngineHost.Reset();
-        Assert.Empty(errors);
+        Assert.True(errors.Length == 0, string.Join("\n", errors));
     }
 
     protected static GameManager Game {
@@ -61,14 +61,14 @@ public abstract class GameTest : IDisposable {
 
     /// <summary>A returning player with no tournament under way starts at the league menu.</summary>
     protected void StartAtLeagueMenu() {
-        WriteSave("{ \"Tutorial\": { \"FirstPlay\": false } }");
+        WriteSave("{ \"PlayerProfile\": { \"SoftCurrency\": 200 }, \"Tutorial\": { \"FirstPlay\": false } }");
         StartGame();
     }
 
     /// <summary>Starts the game and runs it until its first screen is up.</summary>
     protected void StartGame() {
         Boot.Start();
-        RunUntil(delegate { return Game.CurrentState > GameManager.State.RESUME_TOURNAMENT_CHECK; });
+        RunUntil(delegate { return Game != null && Game.CurrentState > GameManager.State.RESUME_TOURNAMENT_CHECK; });
     }
 
     /// <summary>Quits the game and launches it again on the same device.</summary>
@@ -96,7 +96,7 @@ public abstract class GameTest : IDisposable {
 
     /// <summary>Runs until a state's screen is up.</summary>
     protected static void RunUntilState(GameManager.State state) {
-        RunUntil(delegate { return Game.CurrentState == state && !Application.isLoadingLevel; });
+        RunUntil(delegate { return Game != null && Game.CurrentState == state && !Application.isLoadingLevel; });
         Frames(1);
     }
 

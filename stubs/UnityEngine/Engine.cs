@@ -236,6 +236,8 @@ namespace UnityEngine {
         }
 
         internal static void Frame(float dt) {
+            // Levels asked for between frames, as by a native message, load before scripts run.
+            ProcessLevels();
             Time._frameCount++;
             Time._unscaledDeltaTime = dt;
             Time._deltaTime = dt * Time.timeScale;
