@@ -40,14 +40,14 @@ public class PlayerPotionSystem {
         get { return _staminaBenefit; }
     }
 
-    /// <summary>While the tutorial runs, potions are used without taking them from the stock.</summary>
+    /// <summary>In the tutorial's tournament potions are used without taking them from the stock.</summary>
     public bool TutorialOn {
         get { return _tutorialOn; }
     }
 
     public void SetUpPotionSystem(PlayerProfile playerProfile) {
         _playerProfile = playerProfile;
-        _tutorialOn = !TutorialManager.TutorialIsOver;
+        _tutorialOn = GameObject.Find("LeagueManager").GetComponent<LeagueManager>().IsInTutorial;
 
         ItemInventory health = playerProfile.GetItemPotion("HealthPotion");
         HealthPotionQuantity = health.Amount;
