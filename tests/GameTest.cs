@@ -69,6 +69,7 @@ public abstract class GameTest : IDisposable {
     protected void StartGame() {
         Boot.Start();
         RunUntil(delegate { return Game != null && Game.CurrentState > GameManager.State.RESUME_TOURNAMENT_CHECK; });
+        Frames(1);
     }
 
     /// <summary>Quits the game and launches it again on the same device.</summary>
