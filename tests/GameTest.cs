@@ -68,6 +68,10 @@ public abstract class GameTest : IDisposable {
     /// <summary>Starts the game and runs it until its first screen is up.</summary>
     protected void StartGame() {
         Boot.Start();
+        RunToFirstScreen();
+    }
+
+    protected static void RunToFirstScreen() {
         RunUntil(delegate { return Game != null && Game.CurrentState > GameManager.State.RESUME_TOURNAMENT_CHECK; });
         Frames(1);
     }
@@ -93,6 +97,15 @@ public abstract class GameTest : IDisposable {
             EngineHost.Step();
         }
         Assert.True(condition(), "the game did not get there in 600 frames");
+    }
+
+    /// <summary>Runs frames in real time until the condition holds, as for an answer from the network.</summary>
+    protected static void WaitFor(Func<bool> condition) {
+        for (int i = 0; i < 500 && !condition(); i++) {
+            System.Threading.Thread.Sleep(10);
+            EngineHost.Step();
+        }
+        Assert.True(condition(), "it did not happen in 5 seconds");
     }
 
     /// <summary>Runs until a state's screen is up.</summary>
