@@ -33,7 +33,6 @@ public class CombatController : MonoBehaviour {
     private CombatData _combatData;
     private TournamentData _tournament;
     private float _rewardFactor;
-    private bool _finishedStoreTutorial;
     private bool _paused;
     private bool _ended;
     private bool _victory;
@@ -85,7 +84,6 @@ public class CombatController : MonoBehaviour {
         _combatData = combatData;
         _tournament = tournament;
         _rewardFactor = rewardFactor;
-        _finishedStoreTutorial = finishedStoreTutorial;
 
         CombatTime combatTime = new CombatTime();
         _enemy.Init(combatData.EnemyData, _player, combatTime);

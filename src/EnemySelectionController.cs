@@ -23,7 +23,6 @@ public class EnemySelectionController : MonoBehaviour {
     public System.Action EventGoToLeagueMenu;
 
     private PlayerProfile _playerProfile;
-    private Tier _tier;
     private int _softCurrency;
     private int _hardCurrency;
     private string _suggestedItemId = string.Empty;
@@ -67,7 +66,6 @@ public class EnemySelectionController : MonoBehaviour {
 
     public void Init(PlayerProfile playerProfile, Tier tier, bool[] wonCombats) {
         _playerProfile = playerProfile;
-        _tier = tier;
         for (int i = 0; i < _combatButtons.Length; i++) {
             _combatButtons[i].gameObject.active = i < tier.Combats.Length && !wonCombats[i];
         }

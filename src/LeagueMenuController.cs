@@ -7,9 +7,7 @@ public class LeagueMenuController : MonoBehaviour {
     public UIButton[] _eliteButtons = new UIButton[0];
     public System.Action<int, int, int> OnTournamentSelectionDelegate;
 
-    private League[] _leagues;
     private int _leagueIndex;
-    private PlayerProfile _playerProfile;
 
     public void Awake() {
         for (int i = 0; i < _regularButtons.Length; i++) {
@@ -29,9 +27,7 @@ public class LeagueMenuController : MonoBehaviour {
     }
 
     public void Init(League[] leagues, int currentLeagueIndex, PlayerProfile playerProfile) {
-        _leagues = leagues;
         _leagueIndex = currentLeagueIndex;
-        _playerProfile = playerProfile;
         ShowButtons(_regularButtons, leagues[currentLeagueIndex].GetTournaments(0).Length);
         ShowButtons(_eliteButtons, leagues[currentLeagueIndex].GetTournaments(1).Length);
     }

@@ -2,12 +2,9 @@ using UnityEngine;
 
 public class PlayerProfile {
 
-    private string _profileId;
     private LevelTable _levelTable;
     private DefaultItemsTable _defaultItemsTable;
     private PlayerStatsTable _playerStatsTable;
-    private FansBonusTable _fansBonusTable;
-    private TimedEventManager _timedEventManager;
 
     private PlayerInventory _inventory = new PlayerInventory();
     private PlayerConfig _playerConfig = new PlayerConfig();
@@ -22,12 +19,9 @@ public class PlayerProfile {
     private bool _walletChanged;
 
     public PlayerProfile(string profileId, LevelTable levelTable, DefaultItemsTable defaultItemsTable, PlayerStatsTable playerStatsTable, FansBonusTable fansBonusTable, TimedEventManager timedEventManager) {
-        _profileId = profileId;
         _levelTable = levelTable;
         _defaultItemsTable = defaultItemsTable;
         _playerStatsTable = playerStatsTable;
-        _fansBonusTable = fansBonusTable;
-        _timedEventManager = timedEventManager;
     }
 
     public PlayerInventory PlayerInventory {

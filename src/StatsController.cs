@@ -61,14 +61,7 @@ public class StatsController : MonoBehaviour {
         _btnUpgrade.gameObject.active = upgrades.Count > 0;
     }
 
-    /// <summary>Back to enemy selection while a tournament is under way, else to the league menu.</summary>
     public void Back() {
-        LeagueManager leagueManager = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
-        if (leagueManager.IsUnfinishedTournament()) {
-            if (EventGoToEnemySelection != null) EventGoToEnemySelection();
-        }
-        else {
-            if (EventGoToLeagueMenu != null) EventGoToLeagueMenu();
-        }
+        Utils.GoBack(EventGoToEnemySelection, EventGoToLeagueMenu);
     }
 }

@@ -115,14 +115,7 @@ public class StoreController : MonoBehaviour {
         return subscription != null && GWallet.isSubscriberToPlan(subscription.SubscriptionID);
     }
 
-    /// <summary>Back to enemy selection while a tournament is under way, else to the league menu.</summary>
     public void BackKey() {
-        LeagueManager leagueManager = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
-        if (leagueManager.IsUnfinishedTournament()) {
-            if (EventGoToEnemySelection != null) EventGoToEnemySelection();
-        }
-        else {
-            if (EventGoToLeagueMenu != null) EventGoToLeagueMenu();
-        }
+        Utils.GoBack(EventGoToEnemySelection, EventGoToLeagueMenu);
     }
 }

@@ -12,6 +12,7 @@ public class TutorialManager : MonoBehaviour {
     private static bool _tutorialIsOver;
     private bool _firstPlay = true;
     private int _combatsWon;
+    private bool _finishedStoreTutorial;
     private PlayerInventory _inventory;
 
     public static bool TutorialIsOver {
@@ -27,7 +28,7 @@ public class TutorialManager : MonoBehaviour {
     }
 
     public bool FinishedStoreTutorial {
-        get { return _inventory != null && _inventory.Get(_storeTutorialItem) != null; }
+        get { return _finishedStoreTutorial || (_inventory != null && _inventory.Get(_storeTutorialItem) != null); }
     }
 
     public void Init(PlayerInventory inventory) {
@@ -50,6 +51,7 @@ public class TutorialManager : MonoBehaviour {
     public void Save(SaveObject saveObject, SaveDocument document) {
         saveObject["FirstPlay"] = _firstPlay;
         saveObject["CombatsWon"] = _combatsWon;
+        saveObject["FinishedStoreTutorial"] = FinishedStoreTutorial;
     }
 
     public void Load(SaveObject saveObject, SaveDocument document) {
@@ -58,6 +60,7 @@ public class TutorialManager : MonoBehaviour {
         }
         _firstPlay = saveObject.GetBool("FirstPlay", true);
         _combatsWon = saveObject.GetInt("CombatsWon", 0);
+        _finishedStoreTutorial = saveObject.GetBool("FinishedStoreTutorial", false);
         UpdateTutorialIsOver();
     }
 }

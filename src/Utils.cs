@@ -17,6 +17,14 @@ public static class Utils {
         });
     }
 
+    /// <summary>Back from a menu: to enemy selection while a tournament is under way, else to the league menu.</summary>
+    public static void GoBack(System.Action toEnemySelection, System.Action toLeagueMenu) {
+        System.Action back = GameObject.Find("LeagueManager").GetComponent<LeagueManager>().IsUnfinishedTournament() ? toEnemySelection : toLeagueMenu;
+        if (back != null) {
+            back();
+        }
+    }
+
     public static iPhoneGeneration GetIphoneGeneration() {
         return iPhone.generation;
     }

@@ -89,7 +89,8 @@ public class GameManagerCombatTests : GameTest {
     [Fact]
     public void AnXperiaPlaysSlideOutControllerFightsWhileItIsOpen() {
         AndroidDevice.BecomeXperiaPlay(true);
-        WriteSave(BronzeCupSave);
+        WriteSave("{ \"PlayerProfile\": { \"Inventory\": { \"WeaponDrusus\": { \"Amount\": 1 } } }, \"Tutorial\": { \"FirstPlay\": false, \"CombatsWon\": 2 },"
+            + " \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
         StartGame();
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);
@@ -116,10 +117,16 @@ public class GameManagerCombatTests : GameTest {
         Frames(50);
         PressKey("pause");
         Assert.True(Find<GuiController>("Gui").PotionMenuOpen);
+        MeshRenderer cursor = combat._cursorbutton.GetComponent<MeshRenderer>();
+        Assert.False(cursor.enabled);
         PressKey("return");
         Assert.False(combat.IsNotPaused());
+        // Paused after the tutorial, the cursor shows on a pause overlay button.
+        Assert.True(cursor.enabled);
+        Assert.Equal(Find<Transform>("Resume").localPosition, combat._cursorbutton.transform.localPosition);
         PressKey("return");
         Assert.True(combat.IsNotPaused());
+        Assert.False(cursor.enabled);
         PressKey("menu");
         Assert.False(combat.IsNotPaused());
         PressKey("escape");

@@ -247,12 +247,14 @@ public class PlayerControllerTests : GameTest {
     }
 
     [Fact]
-    public void AStageTransitionWaitsForIdleAndHoldsThePotions() {
+    public void AStageTransitionWaitsForIdleHoldsThePotionsAndCanBeSkipped() {
         StartFight(0);
         Player.Attacked(Find<LeagueManager>("LeagueManager").GetCombatData().EnemyData.Attacks[0]);
         Player.UseHealthPotion();
         PlayerPotionSystem potions = Player.PotionSystemWrapper;
+        CombatController screen = Find<CombatController>("CombatController");
 
+        // Below 72 hit points the Murmillo moves to its second stage.
         Player.SpecialAttackPoints = 45f;
         Player.HandleSpecialAttack();
         Assert.Equal(45f, Enemy.CurrentHitPoints);
@@ -260,11 +262,21 @@ public class PlayerControllerTests : GameTest {
         Assert.Equal("special_3", Player.AnimationUtil.CurrentClip);
         Frames(20);
         Assert.Equal("stage_transition", Player.AnimationUtil.CurrentClip);
-        Assert.True(Find<CombatController>("CombatController")._stageTransition);
+        Assert.True(screen._stageTransition);
         float timer = potions.HealthPotionCurrentTimmer;
         Frames(30);
         Assert.Equal(timer, potions.HealthPotionCurrentTimmer);
-        Frames(70);
+        // The back key's joystick button cuts it short.
+        PressKey("joystick button 3");
+        Assert.Equal("idle", Player.AnimationUtil.CurrentClip);
+        Assert.False(screen._stageTransition);
+
+        // Below 36 the third stage begins, and ends by itself after three seconds.
+        Player.HandleGesture(Swing(CombatEnums.Direction.Right, 20f));
+        Frames(30);
+        Assert.Equal("stage_transition", Player.AnimationUtil.CurrentClip);
+        timer = potions.HealthPotionCurrentTimmer;
+        Frames(80);
         Assert.Equal("idle", Player.AnimationUtil.CurrentClip);
         Assert.True(potions.HealthPotionCurrentTimmer > timer);
     }
