@@ -30,8 +30,5 @@ public class GameCenterControl {
 
     public void Authenticate() {
         Requests.Add("Authenticate");
-        if (PlayerFailedToAuthenticate != null) {
-            PlayerFailedToAuthenticate("Game Center is not available");
-        }
     }
 }
