@@ -102,7 +102,7 @@ public class FlurryManagerTests : GameTest {
         // Game_State is opened for INTRO, then closed and opened again for COMBAT.
         Assert.Equal("COMBAT", Logged("Game_State")["Game State"]);
         Assert.Equal(2, CountEvents("Game_State"));
-        Assert.Equal(1, FlurryAndroid.Events.FindAll(delegate(FlurryAndroid.LoggedEvent e) { return e.Name == "Game_State" && e.Ended; }).Count);
+        Assert.Single(FlurryAndroid.Events.FindAll(delegate(FlurryAndroid.LoggedEvent e) { return e.Name == "Game_State" && e.Ended; }));
 
         Relaunch();
         Assert.Equal(1, CountEvents("App_Installed"));
