@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -74,7 +75,7 @@ public class GameManagerPromotionTests : GameTest {
         PlayerPrefs.SetString("ReviewedVersion", "0.9.0");
         PlayerPrefs.SetInt("RateGame", 2);
         Relaunch();
-        Assert.DoesNotContain("[Alert] Enjoying", Output.ToString().Substring(Output.ToString().IndexOf("[Alert] Enjoying") + 1));
+        Assert.Single(Regex.Matches(Output.ToString(), Regex.Escape("[Alert] Enjoying the arena?")));
         Assert.Equal(new string[] { "tournament_end", "tournament_end" }, PlayHavenAndroid.Requests.ToArray());
     }
 
