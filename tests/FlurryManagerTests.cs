@@ -11,17 +11,9 @@ public class FlurryManagerTests : GameTest {
         return e.Parameters;
     }
 
-    private static Gesture.GestureData Swing(CombatEnums.Direction direction) {
-        Gesture.GestureData data = new Gesture.GestureData();
-        data.direction = direction;
-        data.angle = 20f;
-        return data;
-    }
-
     [Fact]
     public void TheCombatsEventsAreCountedAndReportedWithTheRewards() {
-        WriteSave("{ \"PlayerProfile\": { \"Inventory\": { \"HealthPotion\": { \"Amount\": 2 } } }, \"Tutorial\": { \"FirstPlay\": false },"
-            + " \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
+        WriteBronzeCupSave("{ \"Inventory\": { \"HealthPotion\": { \"Amount\": 2 } } }", "{ \"FirstPlay\": false }");
         StartGame();
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);
@@ -33,7 +25,7 @@ public class FlurryManagerTests : GameTest {
         // The enemy winds up 1.6 s into the fight; a swing begun before it and landing during
         // the wind-up parries the attack.
         Frames(41);
-        player.HandleGesture(Swing(CombatEnums.Direction.Right));
+        player.HandleGesture(Swing(CombatEnums.Direction.Right, 20f));
         Frames(12);
         Assert.Equal(85f, enemy.CurrentHitPoints);
         enemy.Paused = true;
@@ -53,7 +45,7 @@ public class FlurryManagerTests : GameTest {
         player.SpecialAttackPoints = 45f;
         player.HandleSpecialAttack();
         Frames(50);
-        player.HandleGesture(Swing(CombatEnums.Direction.Left));
+        player.HandleGesture(Swing(CombatEnums.Direction.Left, 20f));
         // The win's 120 experience reaches level 2, so the stats screen follows.
         RunUntilState(GameManager.State.PLAYER_STATUS);
 
@@ -227,9 +219,9 @@ public class FlurryManagerTests : GameTest {
         Find<CombatController>("CombatController").PlayerControllerWrapper.SpecialAttackPoints = 45f;
         Find<CombatController>("CombatController").PlayerControllerWrapper.HandleSpecialAttack();
         Frames(50);
-        Find<CombatController>("CombatController").PlayerControllerWrapper.HandleGesture(Swing(CombatEnums.Direction.Right));
+        Find<CombatController>("CombatController").PlayerControllerWrapper.HandleGesture(Swing(CombatEnums.Direction.Right, 20f));
         Frames(30);
-        Find<CombatController>("CombatController").PlayerControllerWrapper.HandleGesture(Swing(CombatEnums.Direction.Right));
+        Find<CombatController>("CombatController").PlayerControllerWrapper.HandleGesture(Swing(CombatEnums.Direction.Right, 20f));
         RunUntil(delegate { return Game.CurrentState != GameManager.State.COMBAT; });
         Assert.Equal(2, CountEvents("Tutorial_Combat_Concluded"));
         Assert.Equal(1, CountEvents("Tutorial_Complete"));

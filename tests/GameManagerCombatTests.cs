@@ -4,8 +4,6 @@ using Xunit;
 
 public class GameManagerCombatTests : GameTest {
 
-    private const string BronzeCupSave = "{ \"Tutorial\": { \"FirstPlay\": false }, \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }";
-
     private static SaveObject SavedSection(string tag) {
         return SaveDocument.Load(Path.Combine(EngineHost.DataPath, "app_etc", "savegame")).Root[tag] as SaveObject;
     }
@@ -70,7 +68,7 @@ public class GameManagerCombatTests : GameTest {
 
     [Fact]
     public void TheCombatMusicIsTheEnemysElseTheArenasElseTheDefault() {
-        WriteSave(BronzeCupSave);
+        WriteBronzeCupSave("{}", "{ \"FirstPlay\": false }");
         StartGame();
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);
@@ -89,8 +87,7 @@ public class GameManagerCombatTests : GameTest {
     [Fact]
     public void AnXperiaPlaysSlideOutControllerFightsWhileItIsOpen() {
         AndroidDevice.BecomeXperiaPlay(true);
-        WriteSave("{ \"PlayerProfile\": { \"Inventory\": { \"WeaponDrusus\": { \"Amount\": 1 } } }, \"Tutorial\": { \"FirstPlay\": false, \"CombatsWon\": 2 },"
-            + " \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
+        WriteBronzeCupSave("{ \"Inventory\": { \"WeaponDrusus\": { \"Amount\": 1 } } }", "{ \"FirstPlay\": false, \"CombatsWon\": 2 }");
         StartGame();
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);

@@ -59,6 +59,19 @@ public abstract class GameTest : IDisposable {
         File.WriteAllText(Path.Combine(DataFolder, "app_etc", "savegame"), "{ \"Version\": 0, \"Root\": " + rootJson + " }");
     }
 
+    /// <summary>A save under way in the Bronze Cup's first tier, with these profile and tutorial sections.</summary>
+    protected static void WriteBronzeCupSave(string profileJson, string tutorialJson) {
+        WriteSave("{ \"PlayerProfile\": " + profileJson + ", \"Tutorial\": " + tutorialJson + ","
+            + " \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
+    }
+
+    protected static Gesture.GestureData Swing(CombatEnums.Direction direction, float angle) {
+        Gesture.GestureData data = new Gesture.GestureData();
+        data.direction = direction;
+        data.angle = angle;
+        return data;
+    }
+
     /// <summary>A returning player with no tournament under way starts at the league menu.</summary>
     protected void StartAtLeagueMenu() {
         WriteSave("{ \"PlayerProfile\": { \"SoftCurrency\": 200 }, \"Tutorial\": { \"FirstPlay\": false } }");

@@ -16,8 +16,7 @@ public class PlayerControllerTests : GameTest {
     /// <summary>Combat 0 is the Murmillo (120 hit points, two stages); combat 1 the Retiarius
     /// (100 hit points, attacks from the left, the second one strong and not dodgeable).</summary>
     private void StartFight(int combat) {
-        WriteSave("{ \"PlayerProfile\": { \"Inventory\": { \"HealthPotion\": { \"Amount\": 2 }, \"AttackPotion\": { \"Amount\": 1 }, \"StaminaPotion\": { \"Amount\": 1 } } },"
-            + " \"Tutorial\": { \"FirstPlay\": false }, \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
+        WriteBronzeCupSave("{ \"Inventory\": { \"HealthPotion\": { \"Amount\": 2 }, \"AttackPotion\": { \"Amount\": 1 }, \"StaminaPotion\": { \"Amount\": 1 } } }", "{ \"FirstPlay\": false }");
         StartGame();
         EnterFight(combat);
     }
@@ -34,13 +33,6 @@ public class PlayerControllerTests : GameTest {
 
     private static PlayerConfig.PlayerStats Stats {
         get { return Profile.PlayerConfig.Stats; }
-    }
-
-    private static Gesture.GestureData Swing(CombatEnums.Direction direction, float angle) {
-        Gesture.GestureData data = new Gesture.GestureData();
-        data.direction = direction;
-        data.angle = angle;
-        return data;
     }
 
     [Fact]
@@ -193,8 +185,7 @@ public class PlayerControllerTests : GameTest {
 
     [Fact]
     public void AttackAndStaminaPotionsTakenBeforeTheFightWorkFromItsStartForFree() {
-        WriteSave("{ \"PlayerProfile\": { \"Inventory\": { \"AttackPotion\": { \"Amount\": 1 } } }, \"Tutorial\": { \"FirstPlay\": false },"
-            + " \"Tournament\": { \"Tournament\": 1, \"InProgress\": true, \"WonCombats\": { \"0\": false, \"1\": false } } }");
+        WriteBronzeCupSave("{ \"Inventory\": { \"AttackPotion\": { \"Amount\": 1 } } }", "{ \"FirstPlay\": false }");
         StartGame();
         Profile.AttackPotionUsed = true;
         Profile.StaminaPotionUsed = true;
