@@ -60,6 +60,8 @@ public class GameManagerCombatTests : GameTest {
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);
         Tap("Pause");
+        // Paused in the tutorial, no cursor shows.
+        Assert.False(Find<CombatController>("CombatController")._cursorbutton.GetComponent<MeshRenderer>().enabled);
         Tap("QuitCombat");
         RunUntilState(GameManager.State.LEAGUE_SELECT);
         Assert.False(Find<LeagueManager>("LeagueManager").IsUnfinishedTournament());
@@ -118,9 +120,8 @@ public class GameManagerCombatTests : GameTest {
         Assert.False(cursor.enabled);
         PressKey("return");
         Assert.False(combat.IsNotPaused());
-        // Paused after the tutorial, the cursor shows on a pause overlay button.
+        // Paused after the tutorial, the cursor shows.
         Assert.True(cursor.enabled);
-        Assert.Equal(Find<Transform>("Resume").localPosition, combat._cursorbutton.transform.localPosition);
         PressKey("return");
         Assert.True(combat.IsNotPaused());
         Assert.False(cursor.enabled);

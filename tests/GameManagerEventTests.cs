@@ -13,9 +13,10 @@ public class GameManagerEventTests : GameTest {
         return file;
     }
 
-    private static string Message(string id, double startHours, double endHours) {
-        return "{ \"Id\": \"" + id + "\", \"Message\": \"" + id + " news\", \"StartDate\": \"" + DateTime.Now.AddHours(startHours).ToString("s")
-            + "\", \"EndDate\": \"" + DateTime.Now.AddHours(endHours).ToString("s") + "\" }";
+    /// <summary>A message valid between these many seconds from now, in the whole seconds its dates are written in.</summary>
+    private static string Message(string id, int startSeconds, int endSeconds) {
+        return "{ \"Id\": \"" + id + "\", \"Message\": \"" + id + " news\", \"StartDate\": \"" + DateTime.Now.AddSeconds(startSeconds).ToString("s")
+            + "\", \"EndDate\": \"" + DateTime.Now.AddSeconds(endSeconds).ToString("s") + "\" }";
     }
 
     private void StartWithEvents(string file) {
@@ -31,18 +32,17 @@ public class GameManagerEventTests : GameTest {
 
     [Fact]
     public void GameEventsAreAlertedOnceWhenDueElseScheduledAndANotificationMarksThemShown() {
-        string file = Events(Message("now", -1, 1), Message("soon", 2.2 / 3600, 1), Message("later", 5, 6), Message("over", -2, -1));
+        string file = Events(Message("now", -3600, 3600), Message("soon", 4, 3600), Message("later", 5 * 3600, 6 * 3600), Message("over", -7200, -3600));
         StartWithEvents(file);
         TimedEventManager events = Find<TimedEventManager>("TimedEventManager");
 
         Assert.Equal(1, Alerts("now"));
         Assert.True(events.MessageWasDisplayed("now"));
         Assert.Equal(2, EtceteraTwoAndroid.scheduledCount);
+        Assert.Contains("[Notification] scheduled soon", Output.ToString());
         Assert.Equal(0, Alerts("over"));
 
-        System.Threading.Thread.Sleep(2300);
-        Frames(1);
-        Assert.True(events.MessageWasDisplayed("soon"));
+        WaitFor(delegate { return events.MessageWasDisplayed("soon"); });
         Assert.Equal(1, CountEvents("Local_Notification"));
 
         EngineHost.Quit();

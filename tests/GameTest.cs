@@ -28,6 +28,7 @@ public abstract class GameTest : IDisposable {
         GWallet.subscriptionAvailable = false;
         GWallet.balance = 0;
         GWallet.plans.Clear();
+        CInAppPurchase.Reset();
         PlayHavenAndroid.Requests.Clear();
         TapjoyAndroid.Requests.Clear();
         EtceteraTwoAndroid.cancelAllNotifications();

@@ -124,6 +124,14 @@ public class PlayerControllerTests : GameTest {
         Player.EventSpecialAttackPointsChangedHandler += delegate(float points, float total, int level) { bar = new float[] { points, total, level }; };
         Player.EventSpecialAttack += delegate(int level) { fired = level; };
 
+        // A weak hit taken earns 5 points, a strong one 8.
+        Player.Attacked(Attacks[0]);
+        Assert.Equal(5f, Player.SpecialAttackPoints);
+        Frames(30);
+        Player.Attacked(Attacks[1]);
+        Assert.Equal(13f, Player.SpecialAttackPoints);
+        Frames(30);
+
         Player.SpecialAttackPoints = 5f;
         Assert.Equal(new float[] { 5f, 10f, 0f }, bar);
         Player.HandleSpecialAttack();

@@ -90,6 +90,14 @@ public static class CInAppPurchase {
         _nextAnswer = answer;
     }
 
+    /// <summary>For tests only: a new device, whose billing has learnt nothing yet.</summary>
+    public static void Reset() {
+        _delegate = null;
+        _pending.Clear();
+        _nextAnswer = ICInAppPurchaseDelegate.BuyProductState.BuyProductStateFailed;
+        IABAndroid.Reset();
+    }
+
     /// <summary>For tests only: a paid transaction that the next SyncTransactions delivers.</summary>
     public static void AddPendingTransaction(string productId) {
         _pending.Add(new Transaction(productId));
@@ -185,6 +193,12 @@ public static class IABAndroid {
         }
         IABAndroidManager.PendingRequest(false);
         IABAndroidManager.TransactionsRestored();
+    }
+
+    internal static void Reset() {
+        BillingSupported = true;
+        _nextAnswer = "RESULT_ERROR";
+        _owned.Clear();
     }
 
     /// <summary>For tests only: the billing result the next purchaseProduct gets.</summary>

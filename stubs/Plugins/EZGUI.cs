@@ -1,6 +1,6 @@
 // Plug-in stand-in for the EZ GUI user-interface library: UIButton with its input delegates (a tap
 // from the host calls them with INPUT_EVENT.TAP), POINTER_INFO, and UIManager's phone controller
-// flag and Xperia Play button cursor.
+// flag and the Xperia Play button cursor's calls, which draw nothing here.
 using UnityEngine;
 using System.Collections.Generic;
 
@@ -36,23 +36,17 @@ public class UIButton : MonoBehaviour {
 public static class UIManager {
 
     private static bool _phoneControllerEnabled;
-    private static int _cursorIndex;
 
     public static bool phoneControllerEnabled {
         get { return _phoneControllerEnabled; }
         set { _phoneControllerEnabled = value; }
     }
 
+    /// <summary>The stand-in has no d-pad selection to reset.</summary>
     public static void ResetCursor() {
-        _cursorIndex = 0;
     }
 
-    /// <summary>Places the cursor on the button the Xperia Play d-pad has selected.</summary>
+    /// <summary>The stand-in has no d-pad selection, so the cursor stays where it is drawn.</summary>
     public static void UpdateXPeriaButtonCursor(GameObject cursor) {
-        Object[] buttons = Object.FindObjectsOfType(typeof(UIButton));
-        if (buttons.Length > 0) {
-            UIButton selected = (UIButton)buttons[_cursorIndex % buttons.Length];
-            cursor.transform.localPosition = selected.transform.localPosition;
-        }
     }
 }
