@@ -160,6 +160,10 @@ public static class Boot {
         StoreController store = root.AddComponent<StoreController>();
         store._btnBack = Add<UIButton>("StoreBack", t);
         store._btnStats = Add<UIButton>("StoreStats", t);
+        store._btnNext = Add<UIButton>("StoreNext", t);
+        store._btnPrevious = Add<UIButton>("StorePrevious", t);
+        store._btnBuy = Add<UIButton>("StoreBuy", t);
+        store._btnCompare = Add<UIButton>("StoreCompare", t);
 
         ItemCompareController compare = Add<ItemCompareController>("ItemCompare", t);
         compare._window = Child("CompareWindow", compare.transform);
@@ -170,6 +174,7 @@ public static class Boot {
         compare._cardPrefab = EngineHost.CreatePrefab("ItemCard");
         compare._cardPrefab.AddComponent<ItemCardController>();
         compare._cardPrefab.AddComponent<MeshRenderer>();
+        store._itemCompare = compare;
         root.active = true;
     }
 

@@ -17,4 +17,8 @@ public class BuyHelperFactory {
         _playerProfile = profile;
         _storeDatabase = store;
     }
+
+    public BuyHelper GetBuyHelper(BuyHelper.ScreenID screenId) {
+        return new BuyHelper(_playerProfile, screenId);
+    }
 }

@@ -72,7 +72,7 @@ public class ItemCompareController : MonoBehaviour {
 	}
 	
 	private bool _fill = false;
-	private void SetWindowVisible(bool visible)
+	public void SetWindowVisible(bool visible)
 	{
 		 Renderer[] array = _window.GetComponentsInChildren<Renderer>( true );
         var index = 0;

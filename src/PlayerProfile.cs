@@ -88,6 +88,15 @@ public class PlayerProfile {
         return _inventory.GetEquipped(type);
     }
 
+    /// <summary>Owns the item and wears it in place of the one of its type; the stats follow.</summary>
+    public void Equip(ItemEquippable item) {
+        if (_inventory.Get(item.Id) == null) {
+            _inventory.Add(item, 1);
+        }
+        _inventory.Equip(item);
+        UpdateStats();
+    }
+
     public ItemInventory GetItemPotion(string id) {
         return _inventory.Get(id);
     }

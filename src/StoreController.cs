@@ -10,6 +10,11 @@ public class StoreController : MonoBehaviour {
 
     public UIButton _btnBack;
     public UIButton _btnStats;
+    public UIButton _btnNext;
+    public UIButton _btnPrevious;
+    public UIButton _btnBuy;
+    public UIButton _btnCompare;
+    public ItemCompareController _itemCompare;
 
     public System.Action EventGoToLeagueMenu;
     public System.Action EventGoToEnemySelection;
@@ -55,6 +60,37 @@ public class StoreController : MonoBehaviour {
         Utils.AddTapDelegate(_btnStats, delegate {
             if (EventPlayerStats != null) EventPlayerStats();
         });
+        Utils.AddTapDelegate(_btnNext, delegate { MoveFocus(1); });
+        Utils.AddTapDelegate(_btnPrevious, delegate { MoveFocus(-1); });
+        Utils.AddTapDelegate(_btnBuy, Buy);
+        Utils.AddTapDelegate(_btnCompare, Compare);
+        _itemCompare.EventCloseCompare = delegate { _itemCompare.SetWindowVisible(false); };
+    }
+
+    /// <summary>Moves the focus through the shown list, wrapping at either end.</summary>
+    private void MoveFocus(int step) {
+        if (_list.Count > 0) {
+            int index = _list.IndexOf(_focused);
+            _focused = _list[index < 0 ? 0 : (index + step + _list.Count) % _list.Count];
+        }
+    }
+
+    private void Buy() {
+        if (_focused != null) {
+            BuyHelperFactory.Instance.GetBuyHelper(BuyHelper.ScreenID.Store).Buy(_focused, delegate {
+                PlayerStatsChanged();
+                DecideOffer();
+                RefreshList();
+            });
+        }
+    }
+
+    /// <summary>An equippable in focus is compared with the item of its type the player wears.</summary>
+    private void Compare() {
+        ItemEquippable item = _focused == null ? null : _focused.ItemData as ItemEquippable;
+        if (item != null) {
+            _itemCompare.Init(_playerProfile.GetItemEquipped(ItemEquippable.GetEquipType(item)), _focused, _playerProfile);
+        }
     }
 
     public void Init(PlayerProfile playerProfile, StoreDatabase storeDatabase, string background, bool tournamentEnd) {

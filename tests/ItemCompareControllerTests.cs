@@ -4,19 +4,17 @@ using Xunit;
 public class ItemCompareControllerTests : GameTest {
 
     [Fact]
-    public void ComparesTheEquippedWeaponWithAStoreOneAndCloses() {
+    public void TheStoreComparesTheFocusedWeaponWithTheWornOneAndClosesTheWindow() {
         StartAtLeagueMenu();
         Game.GotoState(GameManager.State.STORE);
         RunUntilState(GameManager.State.STORE);
         ItemCompareController compare = Find<ItemCompareController>("ItemCompare");
         MeshRenderer frame = Find<MeshRenderer>("CompareFrame");
         Assert.False(frame.enabled);
-        StoreData drusus = Game.ItemDatabase.GetItem("WeaponDrusus").StoreData[0];
-        int closed = 0;
-        compare.EventCloseCompare = delegate { closed++; };
 
-        compare.Init(Profile.GetItemEquipped(ItemEquippable.EquipType.Weapon), drusus, Profile);
-        Frames(1);
+        Tap("StoreNext");
+        Tap("StoreNext");
+        Tap("StoreCompare");
 
         ItemCardController equipped = compare.transform.Find("CompareWindow/EquippedCardPivot").GetChild(0).GetComponent<ItemCardController>();
         Assert.Equal("Gladius", equipped.Title);
@@ -29,6 +27,6 @@ public class ItemCompareControllerTests : GameTest {
         Assert.Equal("WeaponDrusus_SC", LastEvent("Store_Item_Compare").Parameters["Item"]);
 
         Tap("CompareClose");
-        Assert.Equal(1, closed);
+        Assert.False(frame.enabled);
     }
 }
