@@ -81,6 +81,7 @@ public static class Boot {
     private static GameObject OptionsPanel(Transform parent) {
         OptionsController options = Add<OptionsController>("Options", parent);
         options._btnClose = Add<UIButton>("OptionsClose", options.transform);
+        options._btnViolence = Add<UIButton>("OptionsViolence", options.transform);
         return options.gameObject;
     }
 

@@ -961,6 +961,7 @@ public class GameManager : MonoBehaviour {
                 cc.EventOnGoToEnemySelection = OnGoToEnemySelection;
                 cc.EventOnGoToLeagueMenu = OnGoToLeagueMenu;
                 cc.EventOnGoToStatsMenu = OnGoToStats;
+                _playerProfile.PlayerConfig.Stats.StartingHp = _playerProfile.PlayerConfig.Stats.Hp;
                 cc.Init(_playerProfile, _leagueManager.GetCombatData(), _leagueManager.GetCurrentTournament(), _leagueManager.GetRewardFactor(), _tutorialManager.FinishedStoreTutorial);
 
                 _achievementsManager.ResetCombatValues();

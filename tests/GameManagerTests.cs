@@ -24,7 +24,9 @@ public class GameManagerTests : GameTest {
     public void ResumingGoesToEnemySelectionMidTournamentElseToTheLeagueMenuHealed() {
         StartGame();
         Find<TutorialManager>("TutorialManager").CombatEnd(true, false);
+        // As a won fight leaves them.
         Profile.PlayerConfig.Stats.Hp = 50f;
+        Profile.PlayerConfig.Stats.StartingHp = 50f;
         Game.SaveImmediately();
 
         Relaunch();
@@ -35,6 +37,16 @@ public class GameManagerTests : GameTest {
         Game.SaveImmediately();
         Relaunch();
         Assert.Equal(GameManager.State.LEAGUE_SELECT, Game.CurrentState);
+        Assert.Equal(110f, Profile.PlayerConfig.Stats.Hp);
+
+        // Quitting a combat rolls back to the hit points it started with.
+        Tap("Tournament1");
+        RunUntilState(GameManager.State.ENEMY_SELECT);
+        Tap("Combat1");
+        RunUntilState(GameManager.State.COMBAT);
+        Tap("Pause");
+        Tap("QuitCombat");
+        RunUntilState(GameManager.State.LEAGUE_SELECT);
         Assert.Equal(110f, Profile.PlayerConfig.Stats.Hp);
     }
 

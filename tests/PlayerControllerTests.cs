@@ -213,6 +213,20 @@ public class PlayerControllerTests : GameTest {
 
         Assert.Equal(CombatEnums.AttackedResult.Damage, Player.Attacked(Attacks[1]));
         Assert.Equal(96f, Stats.Hp);
+        Stats.Hp = 40f;
+        Player.Attacked(Attacks[0]);
+        Assert.Equal(PlayerStateDamage.MaxDamageLevel, Player.StateDamage.DamageLevel);
+
+        // Violence switched off from the pause overlay's options clears the damage shown, and
+        // switched on again shows it.
+        foreach (int level in new int[] { 0, PlayerStateDamage.MaxDamageLevel }) {
+            Tap("Pause");
+            Tap("PauseOptions");
+            Tap("OptionsViolence");
+            Tap("OptionsClose");
+            Tap("Resume");
+            Assert.Equal(level, Player.StateDamage.DamageLevel);
+        }
         Stats.Hp = 10.5f;
         Player.Attacked(Attacks[0]);
         Assert.Equal(0f, Stats.Hp);
