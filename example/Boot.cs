@@ -210,7 +210,7 @@ public static class Boot {
         gui._btnHealthPotion = Add<UIButton>("UseHealthPotion", g);
         gui._btnAttackPotion = Add<UIButton>("UseAttackPotion", g);
         gui._btnStaminaPotion = Add<UIButton>("UseStaminaPotion", g);
-        gui._btnPause = Add<UIButton>("Pause", g);
+        gui._btnPause = Add<UIButton>("PauseButton", g);
         gui._btnDodgeLeft = Add<UIButton>("DodgeLeft", g);
         gui._btnDodgeRight = Add<UIButton>("DodgeRight", g);
         combat._guiController = gui;

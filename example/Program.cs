@@ -1,12 +1,16 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Starts the game and plays it from typed lines: a key name (escape, menu, return, pause,
-/// joystick button 0 to 3) presses that key, a swipe direction (left, right, up, down) drags a
-/// finger across the screen, background and foreground send the app away and back, slide opens or
-/// closes an Xperia Play's controller, a number runs that many frames, quit quits, and any other
-/// line taps the EZ GUI button of that name. Each line is followed by a second of frames.
+/// joystick button 0 to 3) presses that key, hold and release with a key name keep it down between
+/// lines, a swipe direction (left, right, up, down) drags a finger across the screen, background
+/// and foreground send the app away and back, slide opens or closes an Xperia Play's controller,
+/// push with an alert text delivers a push notification that asks for a restart, a number runs
+/// that many frames, quit quits, and any other line taps the EZ GUI button of that name. Each line
+/// is followed by a second of frames; the end of input quits.
 /// </summary>
 public static class Program {
 
@@ -31,11 +35,32 @@ public static class Program {
             }
             PrintStatus();
         }
+        if (EngineHost.Running) {
+            EngineHost.Quit();
+        }
     }
 
     private static void Command(string line) {
         Vector2 center = new Vector2(400f, 240f);
-        switch (line.ToLowerInvariant()) {
+        string lower = line.ToLowerInvariant();
+        if (lower.StartsWith("hold ")) {
+            EngineHost.HoldKey(lower.Substring(5));
+            return;
+        }
+        if (lower.StartsWith("release ")) {
+            EngineHost.ReleaseKey(lower.Substring(8));
+            return;
+        }
+        if (lower == "push" || lower.StartsWith("push ")) {
+            Hashtable aps = new Hashtable();
+            aps["alert"] = line.Substring(4).Trim();
+            Hashtable notification = new Hashtable();
+            notification["aps"] = aps;
+            notification["restart"] = true;
+            EtceteraManager.Deliver(notification);
+            return;
+        }
+        switch (lower) {
             case "":
                 break;
             case "left":
@@ -97,10 +122,23 @@ public static class Program {
         if (combat != null && game.CurrentState == GameManager.State.COMBAT) {
             EnemyController enemy = combat.GetComponent<CombatController>().EnemyControllerWrapper;
             status += ", enemy HP " + enemy.CurrentHitPoints + "/" + enemy.InitialHitPoints;
+            if (enemy.CurrentAttack != null) {
+                status += ", enemy winds up " + enemy.CurrentAttack.AttackDir;
+            }
+        }
+        GameObject store = GameObject.Find("StoreController");
+        StoreData focused = store == null ? null : store.GetComponent<StoreController>().Focused;
+        if (focused != null) {
+            status += ", focus " + focused.ItemData.name + " for " + (focused.IapCost.IsValid() ? "IAP " + focused.IapCost.IapIdAndroid
+                : focused.BuyCost.HardCurrency > 0 ? focused.BuyCost.HardCurrency + " HC" : focused.BuyCost.SoftCurrency + " SC");
         }
         if (PopupManager.Instance.IsOpen) {
             status += ", popup: " + PopupManager.Instance.Title + " - " + PopupManager.Instance.Message;
         }
-        Console.WriteLine(status);
+        List<string> buttons = new List<string>();
+        foreach (UIButton button in UnityEngine.Object.FindObjectsOfType(typeof(UIButton))) {
+            buttons.Add(button.name);
+        }
+        Console.WriteLine(status + "\n  buttons: " + string.Join(" ", buttons));
     }
 }

@@ -59,7 +59,7 @@ public class GameManagerCombatTests : GameTest {
 
         Tap("Combat2");
         RunUntilState(GameManager.State.COMBAT);
-        Tap("Pause");
+        Tap("PauseButton");
         // Paused in the tutorial, no cursor shows.
         Assert.False(Find<CombatController>("CombatController")._cursorbutton.GetComponent<MeshRenderer>().enabled);
         Tap("QuitCombat");
@@ -76,7 +76,7 @@ public class GameManagerCombatTests : GameTest {
         RunUntilState(GameManager.State.COMBAT);
         Assert.Equal("combat_default", SoundManager.Instance.CurrentBGM);
 
-        Tap("Pause");
+        Tap("PauseButton");
         Tap("QuitCombat");
         RunUntilState(GameManager.State.LEAGUE_SELECT);
         Tap("Tournament2");

@@ -44,7 +44,7 @@ public class GameManagerTests : GameTest {
         RunUntilState(GameManager.State.ENEMY_SELECT);
         Tap("Combat1");
         RunUntilState(GameManager.State.COMBAT);
-        Tap("Pause");
+        Tap("PauseButton");
         Tap("QuitCombat");
         RunUntilState(GameManager.State.LEAGUE_SELECT);
         Assert.Equal(110f, Profile.PlayerConfig.Stats.Hp);

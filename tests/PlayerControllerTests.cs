@@ -220,7 +220,7 @@ public class PlayerControllerTests : GameTest {
         // Violence switched off from the pause overlay's options clears the damage shown, and
         // switched on again shows it.
         foreach (int level in new int[] { 0, PlayerStateDamage.MaxDamageLevel }) {
-            Tap("Pause");
+            Tap("PauseButton");
             Tap("PauseOptions");
             Tap("OptionsViolence");
             Tap("OptionsClose");
