@@ -22,8 +22,6 @@ public class EnemyController : MonoBehaviour, IEnemyController {
     private int _attackIndex;
     private int _stageIndex;
     private bool _paused;
-    private bool _vorpalWeapon;
-    private ItemWeapon.WeaponTypes _finishingWeaponType;
 
     public float InitialHitPoints {
         get { return _enemyData.HitPoints; }
@@ -37,18 +35,9 @@ public class EnemyController : MonoBehaviour, IEnemyController {
         get { return _phase == Phase.WindUp ? _enemyData.Attacks[_attackIndex] : null; }
     }
 
-    public int StageIndex {
-        get { return _stageIndex; }
-    }
-
     public bool Paused {
         get { return _paused; }
         set { _paused = value; }
-    }
-
-    /// <summary>Whether the blow that killed the enemy came from a vorpal weapon.</summary>
-    public bool KilledByVorpalWeapon {
-        get { return _vorpalWeapon; }
     }
 
     public void Init(EnemyData enemyData, IPlayerController player, CombatTime combatTime) {
@@ -70,9 +59,8 @@ public class EnemyController : MonoBehaviour, IEnemyController {
         return _enemyData.HitPoints;
     }
 
+    /// <summary>Nothing in the game reads which weapon dealt the last blow.</summary>
     public void SetVorpalWeapon(bool vorpal, ItemWeapon.WeaponTypes weaponType) {
-        _vorpalWeapon = vorpal;
-        _finishingWeaponType = weaponType;
     }
 
     public void PlayerDied() {

@@ -3,7 +3,6 @@ using System;
 [Serializable]
 public class EnemyData {
 
-    public string _name;
     public float _hitPoints;
     // Attacks made in turn, over and over; the last of them is the enemy's last attack.
     public EnemyAttack[] _attacks = new EnemyAttack[0];
@@ -13,10 +12,6 @@ public class EnemyData {
     public CombatEnums.Direction _guardDirection;
     public BGMData _soundTrack;
     public EnemyFightStyle _enemyFightStyle;
-
-    public string Name {
-        get { return _name; }
-    }
 
     public float HitPoints {
         get { return _hitPoints; }

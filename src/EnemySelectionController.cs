@@ -35,10 +35,6 @@ public class EnemySelectionController : MonoBehaviour {
         get { return _hardCurrency; }
     }
 
-    public string SuggestedItemId {
-        get { return _suggestedItemId; }
-    }
-
     public void Awake() {
         for (int i = 0; i < _combatButtons.Length; i++) {
             AddCombatButton(_combatButtons[i], i);

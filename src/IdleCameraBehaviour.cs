@@ -23,10 +23,6 @@ public class IdleCameraBehaviour {
     private IdleConfig _config;
     private float _time;
 
-    public bool Running {
-        get { return _config != null; }
-    }
-
     public void Start(IdleConfig config) {
         _config = config;
         _time = 0f;

@@ -15,7 +15,6 @@ public class ItemEquippable : ItemData {
     public PlayerStatsTable.StatValues _stats = new PlayerStatsTable.StatValues();
 
     public static PlayerStatsTable.StatValues StatToPower {
-        get { return _statToPower; }
         set { _statToPower = value; }
     }
 

@@ -3,16 +3,11 @@ using System;
 [Serializable]
 public class League {
 
-    public string _name;
     public TournamentData[] _regularTournaments = new TournamentData[0];
     public TournamentData[] _eliteTournaments = new TournamentData[0];
     public string _leagueMenuBackground;
     public string _statsMenuBackground;
     public string _leagueEnvironmentMap;
-
-    public string Name {
-        get { return _name; }
-    }
 
     /// <summary>The tournaments of a set: 0 is Regular, 1 is Elite.</summary>
     public TournamentData[] GetTournaments(int setIndex) {

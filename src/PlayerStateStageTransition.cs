@@ -3,11 +3,6 @@ public class PlayerStateStageTransition : PlayerController.State {
 
     private System.Action<bool> _pausePotions;
     private float _time;
-    private int _stageIndex;
-
-    public int StageIndex {
-        get { return _stageIndex; }
-    }
 
     public void SetPausePotionsEvent(System.Action<bool> pausePotions) {
         _pausePotions = pausePotions;
@@ -21,7 +16,6 @@ public class PlayerStateStageTransition : PlayerController.State {
     }
 
     public override void SetStageIndex(int stageIndex) {
-        _stageIndex = stageIndex;
         if (Owner.EventPrepareStageEnd != null) Owner.EventPrepareStageEnd(Owner.PlayerCombatData.StageTransitionTime);
     }
 

@@ -2,27 +2,8 @@
 public class PlayerStatistics {
 
     private PlayerCombatData.XpSystemData _xpSystem;
-    private CombatTime _combatTime;
-    private float _time;
     private float _damageTaken;
     private int _breaks;
-    private int _failedBreaks;
-
-    public float Time {
-        get { return _time; }
-    }
-
-    public float DamageTakenTotal {
-        get { return _damageTaken; }
-    }
-
-    public int Breaks {
-        get { return _breaks; }
-    }
-
-    public int FailedBreaks {
-        get { return _failedBreaks; }
-    }
 
     /// <summary>The combat was fought without losing a hit point.</summary>
     public bool Invictus {
@@ -35,28 +16,22 @@ public class PlayerStatistics {
 
     public void Init(PlayerCombatData.XpSystemData xpSystem, CombatTime combatTime, float hitPoints, float enemyTotalHitPoints) {
         _xpSystem = xpSystem;
-        _combatTime = combatTime;
         Reset();
     }
 
     public void Reset() {
-        _time = 0f;
         _damageTaken = 0f;
         _breaks = 0;
-        _failedBreaks = 0;
     }
 
+    /// <summary>Nothing in the game reads how long a combat lasted.</summary>
     public void Update() {
-        _time += _combatTime.DeltaTime;
     }
 
     /// <summary>A break is the enemy's last attack blocked or dodged.</summary>
     public void BreakPerformed(bool success) {
         if (success) {
             _breaks++;
-        }
-        else {
-            _failedBreaks++;
         }
     }
 

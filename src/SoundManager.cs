@@ -6,14 +6,12 @@ public class SoundManager : MonoBehaviour {
     [Serializable]
     public class BGMEntry {
         public string _label;
-        public AudioClip _clip;
     }
 
     public BGMEntry[] _bgmList = new BGMEntry[0];
 
     private static SoundManager _instance;
     private string _currentBGM = string.Empty;
-    private float _bgmVolume;
     private AudioClip _lastSoundEffect;
 
     public static SoundManager Instance {
@@ -48,7 +46,6 @@ public class SoundManager : MonoBehaviour {
             return;
         }
         _currentBGM = label;
-        _bgmVolume = volume;
         Debug.Log("Music: " + label);
     }
 

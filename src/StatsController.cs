@@ -13,28 +13,11 @@ public class StatsController : MonoBehaviour {
     public System.Action EventOnGoToStore;
     public System.Action<string> EventGoToItemInStore;
 
-    private int _level;
-    private int _experience;
-    private float _hp;
     private float _baseHp;
-    private float _attack;
-    private float _stamina;
     private string _upgradeItemId = string.Empty;
-
-    public int Level {
-        get { return _level; }
-    }
-
-    public float Hp {
-        get { return _hp; }
-    }
 
     public float BaseHp {
         get { return _baseHp; }
-    }
-
-    public string UpgradeItemId {
-        get { return _upgradeItemId; }
     }
 
     public void Awake() {
@@ -48,12 +31,7 @@ public class StatsController : MonoBehaviour {
     }
 
     public void Init(PlayerProfile playerProfile, string background, string environmentMap, bool tournamentEnd) {
-        _level = playerProfile.CurrentLevel;
-        _experience = playerProfile.Experience;
-        _hp = playerProfile.PlayerConfig.Stats.Hp;
         _baseHp = playerProfile.PlayerConfig.Stats.BaseHp;
-        _attack = playerProfile.PlayerConfig.Stats.BaseAttackPower;
-        _stamina = playerProfile.PlayerConfig.Stats.BaseStamina;
 
         ArrayList upgrades = new ArrayList();
         ItemSugestionController.GetSuggestedItemOfType(ref upgrades, playerProfile, ItemEquippable.EquipType.Weapon, true);

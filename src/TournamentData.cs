@@ -3,13 +3,8 @@ using System;
 [Serializable]
 public class TournamentData {
 
-    public string _name;
     public float _rewardFactor = 1f;
     public Tier[] _tiers = new Tier[0];
-
-    public string Name {
-        get { return _name; }
-    }
 
     public float RewardFactor {
         get { return _rewardFactor; }

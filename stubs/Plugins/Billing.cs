@@ -57,7 +57,6 @@ public static class CInAppPurchase {
     }
 
     private static ICInAppPurchaseDelegate _delegate;
-    private static List<ICInAppPurchaseTransaction> _pending = new List<ICInAppPurchaseTransaction>();
     private static ICInAppPurchaseDelegate.BuyProductState _nextAnswer = ICInAppPurchaseDelegate.BuyProductState.BuyProductStateFailed;
 
     public static void Init(ICInAppPurchaseDelegate del, string marketPublicKey, string listenerGameObjectName) {
@@ -69,12 +68,8 @@ public static class CInAppPurchase {
         return IABAndroid.BillingSupported;
     }
 
+    /// <summary>A purchase here is answered at once, so no transaction is ever left to sync.</summary>
     public static void SyncTransactions() {
-        if (_delegate != null && _pending.Count > 0) {
-            ICInAppPurchaseTransaction[] transactions = _pending.ToArray();
-            _pending.Clear();
-            _delegate.SyncTransactionsComplete(ICInAppPurchaseDelegate.SyncTransactionsState.SyncTransactionsStateSucceeded, transactions);
-        }
     }
 
     public static void BuyProduct(string productId) {
@@ -93,14 +88,8 @@ public static class CInAppPurchase {
     /// <summary>For tests only: a new device, whose billing has learnt nothing yet.</summary>
     public static void Reset() {
         _delegate = null;
-        _pending.Clear();
         _nextAnswer = ICInAppPurchaseDelegate.BuyProductState.BuyProductStateFailed;
         IABAndroid.Reset();
-    }
-
-    /// <summary>For tests only: a paid transaction that the next SyncTransactions delivers.</summary>
-    public static void AddPendingTransaction(string productId) {
-        _pending.Add(new Transaction(productId));
     }
 }
 
@@ -136,10 +125,6 @@ public class IABAndroidManager : MonoBehaviour {
 
     internal static void TransactionsRestored() {
         if (transactionsRestoredEvent != null) transactionsRestoredEvent();
-    }
-
-    internal static void TransactionRestoreFailed(string error) {
-        if (transactionRestoreFailedEvent != null) transactionRestoreFailedEvent(error);
     }
 
     /// <summary>How many handlers each event has, so a test can see what is still subscribed.</summary>

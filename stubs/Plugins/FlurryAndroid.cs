@@ -9,7 +9,6 @@ public static class FlurryAndroid {
     public class LoggedEvent {
         public string Name;
         public Dictionary<string, string> Parameters;
-        public bool Timed;
         public bool Ended;
     }
 
@@ -42,7 +41,6 @@ public static class FlurryAndroid {
         LoggedEvent e = new LoggedEvent();
         e.Name = eventName;
         e.Parameters = new Dictionary<string, string>(parameters);
-        e.Timed = isTimed;
         Events.Add(e);
         List<string> pairs = new List<string>();
         foreach (KeyValuePair<string, string> p in parameters) {

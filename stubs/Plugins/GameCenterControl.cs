@@ -1,12 +1,10 @@
-// Plug-in stand-in for Game Center sign-in (iOS only): it records what was asked and gives
-// nothing, so the player is never signed in.
+// Plug-in stand-in for Game Center sign-in (iOS only): it gives nothing, so the player is never
+// signed in.
 using System;
-using System.Collections.Generic;
 
 public class GameCenterControl {
 
     private static GameCenterControl _instance;
-    public List<string> Requests = new List<string>();
 
     public event Action PlayerAuthenticated;
     public event Action<string> PlayerFailedToAuthenticate;
@@ -29,6 +27,5 @@ public class GameCenterControl {
     }
 
     public void Authenticate() {
-        Requests.Add("Authenticate");
     }
 }

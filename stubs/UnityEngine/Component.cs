@@ -20,19 +20,10 @@ namespace UnityEngine {
 
         public override string name {
             get { return _gameObject.name; }
-            set { _gameObject.name = value; }
         }
 
         public T GetComponent<T>() {
             return _gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>() {
-            return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public void SendMessage(string methodName, object value) {
-            _gameObject.SendMessage(methodName, value);
         }
     }
 
@@ -54,9 +45,9 @@ namespace UnityEngine {
             set { _localRotation = value; }
         }
 
+        /// <summary>Nothing reads a rotation set by angles here.</summary>
         public Vector3 localEulerAngles {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
+            set { }
         }
 
         public Vector3 localScale {
@@ -116,13 +107,6 @@ namespace UnityEngine {
     }
 
     public class Behaviour : Component {
-
-        private bool _enabled = true;
-
-        public bool enabled {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
     }
 
     public class MonoBehaviour : Behaviour {
@@ -132,10 +116,6 @@ namespace UnityEngine {
 
         public Coroutine StartCoroutine(IEnumerator routine) {
             return Engine.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines() {
-            Engine.StopCoroutines(this);
         }
     }
 

@@ -81,20 +81,8 @@ namespace UnityEngine {
         }
 
         internal static void Destroy(Object obj) {
-            if (obj == null) {
-                return;
-            }
-            GameObject go = obj as GameObject;
-            Component c = obj as Component;
-            if (go != null) {
-                DestroyObject(go);
-            }
-            else if (c != null) {
-                DestroyComponent(c);
-                c._gameObject._components.Remove(c);
-            }
-            else {
-                obj._destroyed = true;
+            if (obj != null) {
+                DestroyObject((GameObject)obj);
             }
         }
 
@@ -124,28 +112,17 @@ namespace UnityEngine {
         }
 
         internal static void DontDestroyOnLoad(Object target) {
-            GameObject go = target as GameObject;
-            if (go == null) {
-                go = ((Component)target)._gameObject;
-            }
-            go.transform.root._gameObject._persistent = true;
+            ((GameObject)target).transform.root._gameObject._persistent = true;
         }
 
         internal static Object Instantiate(Object original) {
-            GameObject go = original as GameObject;
-            Component c = original as Component;
-            if (go == null && c == null) {
-                Object copy = original.CloneShallow();
-                copy._destroyed = false;
-                return copy;
-            }
-            GameObject source = go != null ? go : c._gameObject;
+            GameObject source = (GameObject)original;
             GameObject clone = CloneTree(source, null);
             clone.name = source.name + "(Clone)";
             if (clone.activeInHierarchy) {
                 AwakeTree(clone);
             }
-            return go != null ? (Object)clone : clone._components[source._components.IndexOf(c)];
+            return clone;
         }
 
         private static GameObject CloneTree(GameObject source, Transform parent) {
@@ -224,7 +201,7 @@ namespace UnityEngine {
         }
 
         private static bool Alive(MonoBehaviour mb) {
-            return !mb._destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
+            return !mb._destroyed && mb.gameObject.activeInHierarchy;
         }
 
         internal static void Broadcast(string method, object arg) {
@@ -278,14 +255,6 @@ namespace UnityEngine {
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner) {
-            foreach (Coroutine co in _coroutines) {
-                if (co._owner == owner) {
-                    co._done = true;
-                }
-            }
-        }
-
         private static void Advance(Coroutine co) {
             bool more;
             try {
@@ -305,16 +274,9 @@ namespace UnityEngine {
             if (wait != null) {
                 co._resumeTime = Time._time + wait._seconds;
             }
-            IEnumerator nested = co._waitFor as IEnumerator;
-            if (nested != null) {
-                co._waitFor = StartCoroutine(co._owner, nested);
-            }
         }
 
         private static bool Ready(Coroutine co) {
-            if (co._waitFor is Coroutine) {
-                return ((Coroutine)co._waitFor)._done;
-            }
             if (co._waitFor is WWW) {
                 return ((WWW)co._waitFor).isDone;
             }

@@ -40,11 +40,6 @@ namespace UnityEngine {
             get { return Engine._errors; }
         }
 
-        public static bool DebugBuild {
-            get { return Debug._isDebugBuild; }
-            set { Debug._isDebugBuild = value; }
-        }
-
         public static void RegisterScene(string name, Action build) {
             Engine._sceneOrder.Add(name);
             Engine._scenes[name] = build;
@@ -80,11 +75,9 @@ namespace UnityEngine {
                 _input.RemoveAt(0);
                 foreach (string key in frame.Down) {
                     Input._down.Add(key);
-                    Input._held.Add(key);
                 }
                 foreach (string key in frame.Up) {
                     Input._up.Add(key);
-                    Input._held.Remove(key);
                 }
                 Input._touches.AddRange(frame.Touches);
             }
@@ -155,14 +148,12 @@ namespace UnityEngine {
         public static void Reset() {
             Engine.Clear();
             _input.Clear();
-            Input._held.Clear();
             Time._frameCount = 0;
             Time._time = 0f;
             Time.timeScale = 1f;
             PlayerPrefs.Forget();
             Resources.Forget();
             AndroidDevice.Reset();
-            Debug._isDebugBuild = false;
         }
     }
 }

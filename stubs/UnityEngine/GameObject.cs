@@ -13,9 +13,6 @@ namespace UnityEngine {
         internal bool _inScene;
         private Transform _transform;
 
-        public GameObject() : this("New Game Object") {
-        }
-
         public GameObject(string name) : this(name, true) {
         }
 
@@ -32,10 +29,6 @@ namespace UnityEngine {
 
         public Transform transform {
             get { return _transform; }
-        }
-
-        public GameObject gameObject {
-            get { return this; }
         }
 
         public bool active {
@@ -58,10 +51,6 @@ namespace UnityEngine {
 
         public T AddComponent<T>() where T : Component {
             return (T)Engine.AddComponent(this, typeof(T));
-        }
-
-        public Component AddComponent(Type type) {
-            return Engine.AddComponent(this, type);
         }
 
         public T GetComponent<T>() {

@@ -9,18 +9,13 @@ namespace UnityEngine {
 
     public static class Debug {
 
-        internal static bool _isDebugBuild;
-
+        /// <summary>The stand-in runs a release build.</summary>
         public static bool isDebugBuild {
-            get { return _isDebugBuild; }
+            get { return false; }
         }
 
         public static void Log(object message) {
             Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message) {
-            Console.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message) {
@@ -53,14 +48,6 @@ namespace UnityEngine {
             get { return _unscaledDeltaTime; }
         }
 
-        public static float time {
-            get { return _time; }
-        }
-
-        public static int frameCount {
-            get { return _frameCount; }
-        }
-
         public static float timeScale {
             get { return _timeScale; }
             set { _timeScale = value; }
@@ -68,8 +55,6 @@ namespace UnityEngine {
     }
 
     public enum RuntimePlatform {
-        OSXEditor,
-        WindowsEditor,
         IPhonePlayer,
         Android
     }
@@ -114,26 +99,21 @@ namespace UnityEngine {
 
     public sealed class Shader {
 
-        private static int _globalMaximumLOD = int.MaxValue;
-
+        /// <summary>The stand-in renders nothing, so the setting changes nothing.</summary>
         public static int globalMaximumLOD {
-            get { return _globalMaximumLOD; }
-            set { _globalMaximumLOD = value; }
+            set { }
         }
     }
 
     public sealed class QualitySettings {
 
-        private static int _antiAliasing;
-
+        /// <summary>The stand-in renders nothing, so the setting changes nothing.</summary>
         public static int antiAliasing {
-            get { return _antiAliasing; }
-            set { _antiAliasing = value; }
+            set { }
         }
     }
 
     public enum KeyCode {
-        None,
         Return,
         Escape,
         Pause,
@@ -143,9 +123,7 @@ namespace UnityEngine {
     public enum TouchPhase {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch {
@@ -170,7 +148,6 @@ namespace UnityEngine {
 
         internal static HashSet<string> _down = new HashSet<string>();
         internal static HashSet<string> _up = new HashSet<string>();
-        internal static HashSet<string> _held = new HashSet<string>();
         internal static List<Touch> _touches = new List<Touch>();
 
         public static bool GetKeyDown(string name) {
@@ -179,10 +156,6 @@ namespace UnityEngine {
 
         public static bool GetKeyUp(string name) {
             return _up.Contains(name.ToLowerInvariant());
-        }
-
-        public static bool GetKey(string name) {
-            return _held.Contains(name.ToLowerInvariant());
         }
 
         public static bool GetKeyDown(KeyCode key) {
@@ -203,13 +176,7 @@ namespace UnityEngine {
     }
 
     public enum iPhoneGeneration {
-        Unknown,
-        iPhone3GS,
-        iPhone4,
-        iPhone4S,
-        iPhone5,
-        iPad2Gen,
-        iPad3Gen
+        Unknown
     }
 
     public static class iPhone {

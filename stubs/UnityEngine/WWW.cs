@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine {
 
-    public class WWW : IDisposable {
+    public class WWW {
 
         private static HttpClient _http = new HttpClient();
         private Task<string> _request;
@@ -24,9 +24,6 @@ namespace UnityEngine {
 
         public string error {
             get { return _request.IsFaulted ? _request.Exception.GetBaseException().Message : null; }
-        }
-
-        public void Dispose() {
         }
     }
 }
