@@ -58,7 +58,9 @@ public class BuyHelper {
         }
 
         _playerProfile.AddSoftCurrency(-storeData.BuyCost.SoftCurrency);
-        _playerProfile.AddHardCurrency(-storeData.BuyCost.HardCurrency, "bought " + storeData.ItemData.Id);
+        if (storeData.BuyCost.HardCurrency > 0) {
+            _playerProfile.AddHardCurrency(-storeData.BuyCost.HardCurrency, "bought " + storeData.ItemData.Id);
+        }
         Grant(storeData.ItemData);
     }
 
