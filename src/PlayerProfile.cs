@@ -218,8 +218,7 @@ public class PlayerProfile {
                 _inventory.Add(item, 0);
             }
             else if (GetItemEquipped(ItemEquippable.GetEquipType(equippable)) == null) {
-                _inventory.Add(equippable, _inventory.Get(id) == null ? 1 : 0);
-                _inventory.Equip(equippable);
+                Equip(equippable);
             }
         }
 
