@@ -64,7 +64,14 @@ public class StoreController : MonoBehaviour {
         Utils.AddTapDelegate(_btnPrevious, delegate { MoveFocus(-1); });
         Utils.AddTapDelegate(_btnBuy, Buy);
         Utils.AddTapDelegate(_btnCompare, Compare);
-        _itemCompare.EventCloseCompare = delegate { _itemCompare.SetWindowVisible(false); };
+        _itemCompare.EventCloseCompare = delegate {
+            _itemCompare.SetWindowVisible(false);
+            foreach (Transform pivot in new Transform[] { _itemCompare._equippedCardPivot, _itemCompare._storeCardPivot }) {
+                for (int i = pivot.childCount - 1; i >= 0; i--) {
+                    Destroy(pivot.GetChild(i).gameObject);
+                }
+            }
+        };
     }
 
     /// <summary>Moves the focus through the shown list, wrapping at either end.</summary>

@@ -28,5 +28,15 @@ public class ItemCompareControllerTests : GameTest {
 
         Tap("CompareClose");
         Assert.False(frame.enabled);
+
+        Tap("StoreNext");
+        Tap("StoreCompare");
+        Transform equippedPivot = compare.transform.Find("CompareWindow/EquippedCardPivot");
+        Transform storePivot = compare.transform.Find("CompareWindow/StoreCardPivot");
+        Assert.Equal(1, equippedPivot.childCount);
+        Assert.Equal(1, storePivot.childCount);
+        Assert.Equal("Spatha", compare.StoreCard.Title);
+        Tap("CompareClose");
+        Assert.Equal(0, equippedPivot.childCount + storePivot.childCount);
     }
 }
