@@ -16,7 +16,9 @@ public class ItemCompareControllerTests : GameTest {
         Tap("StoreNext");
         Tap("StoreCompare");
 
-        ItemCardController equipped = compare.transform.Find("CompareWindow/EquippedCardPivot").GetChild(0).GetComponent<ItemCardController>();
+        Transform equippedPivot = compare.transform.Find("CompareWindow/EquippedCardPivot");
+        Transform storePivot = compare.transform.Find("CompareWindow/StoreCardPivot");
+        ItemCardController equipped = equippedPivot.GetChild(0).GetComponent<ItemCardController>();
         Assert.Equal("Gladius", equipped.Title);
         Assert.Equal(20f, equipped.Score);
         Assert.True(equipped.Owned && equipped.Standalone);
@@ -31,8 +33,6 @@ public class ItemCompareControllerTests : GameTest {
 
         Tap("StoreNext");
         Tap("StoreCompare");
-        Transform equippedPivot = compare.transform.Find("CompareWindow/EquippedCardPivot");
-        Transform storePivot = compare.transform.Find("CompareWindow/StoreCardPivot");
         Assert.Equal(1, equippedPivot.childCount);
         Assert.Equal(1, storePivot.childCount);
         Assert.Equal("Spatha", compare.StoreCard.Title);
