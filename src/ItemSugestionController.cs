@@ -122,7 +122,7 @@ public static class ItemSugestionController
 			if(check)
 			{
 				float candidateScore = candidateItem.GetScore();
-				if(candidateScore > bestItemOwned.GetScore() && candidateScore < recomendedItem.GetScore())
+				if((bestItemOwned == null || candidateScore > bestItemOwned.GetScore()) && candidateScore < recomendedItem.GetScore())
 				{	
 					recomendedItem = candidateItem;
 				}
@@ -158,7 +158,7 @@ public static class ItemSugestionController
 		recomendedItem = FindRecomendedItem(selectedCandidates, recomendedItem, bestItemOwned);
 		
 		
-		float playerItem = bestItemOwned.GetScore();
+		float playerItem = bestItemOwned != null ? bestItemOwned.GetScore() : float.MinValue;
 		float bestItemInStore = bestItem.GetScore();
 		
 		if(playerItem < bestItemInStore)

@@ -33,6 +33,12 @@ public class ItemSugestionControllerTests : GameTest {
         ArrayList weapon = new ArrayList();
         ItemSugestionController.GetSuggestedItemOfType(ref weapon, Profile, ItemEquippable.EquipType.Weapon, true);
         Assert.Equal(new string[] { "WeaponFalcata" }, Items(weapon));
+
+        // A profile that owns nothing yet is offered the weakest item of each type the mini store
+        // sells below the store's best, or the best when the mini store sells none.
+        ArrayList unowned = new ArrayList();
+        ItemSugestionController.GetAllSuggestedItens(ref unowned, new PlayerProfile("unowned", null, null, null, null, null), true);
+        Assert.Equal(new string[] { "WeaponDrusus", "ArmorChain", "ShieldBronze", "HelmetLeather" }, Items(unowned));
     }
 
     [Fact]
