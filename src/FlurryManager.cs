@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class FlurryManager : MonoBehaviour {
@@ -286,18 +287,18 @@ public class FlurryManager : MonoBehaviour {
 			PlayerPrefs.SetInt(SAVE_TAG_FLURRY_APP_INSTALL, 1);
 			
 			_installDateTime = DateTime.UtcNow;
-			// The date is stored in the current culture's short date and short time format, in
-			// UTC. Reading it back uses DateTime.Parse with the same culture settings, and minutes
-			// are the finest unit kept.
-			PlayerPrefs.SetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE, _installDateTime.ToShortDateString() + " " + _installDateTime.ToShortTimeString());
+			// The date is stored in the invariant culture's short date and short time format, in
+			// UTC, and read back with the same culture, so a change of device language or region
+			// reads it alike. Minutes are the finest unit kept.
+			PlayerPrefs.SetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE, _installDateTime.ToString("g", CultureInfo.InvariantCulture));
 		} else {
 			if (PlayerPrefs.GetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE, string.Empty) == string.Empty) {
 				_installDateTime = DateTime.UtcNow;
-				PlayerPrefs.SetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE, _installDateTime.ToShortDateString() + " " + _installDateTime.ToShortTimeString());
+				PlayerPrefs.SetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE, _installDateTime.ToString("g", CultureInfo.InvariantCulture));
 			} else {
 				// The parsed value loses seconds, so "Days" can differ from true elapsed time by
 				// under a minute.
-				_installDateTime = DateTime.Parse(PlayerPrefs.GetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE));
+				_installDateTime = DateTime.Parse(PlayerPrefs.GetString(SAVE_TAG_FLURRY_APP_INSTALL_DATE), CultureInfo.InvariantCulture);
 			}
 		}
 		
@@ -1678,7 +1679,7 @@ public class FlurryManager : MonoBehaviour {
 	}
 
 	public void LogEventEnd(string eventName, Dictionary<string, string> parameters) {
-    	FlurryAndroid.endTimedEvent(eventName);
+    	FlurryAndroid.endTimedEvent(eventName, parameters);
 	}
 
     /// <summary>
@@ -1744,7 +1745,7 @@ public class FlurryManager : MonoBehaviour {
             
             if (buildclass != null) {
 	            // Reading the serial can throw on some devices. The exception is swallowed and the
-	            // id stays null.
+	            // random id below stands in.
 	            try {
                     uniqueIdentifier = buildclass.GetStatic<string> ("SERIAL");
                 } catch (System.Exception exception) {
@@ -1761,6 +1762,8 @@ public class FlurryManager : MonoBehaviour {
         } else {
             if (Debug.isDebugBuild)
                 Debug.Log("Couldn't get device id" );
+            // A random id stands in, kept like any other.
+            uniqueIdentifier = Guid.NewGuid().ToString();
         }
         
         return uniqueIdentifier;

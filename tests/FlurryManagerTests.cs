@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -82,6 +83,8 @@ public class FlurryManagerTests : GameTest {
 
     [Fact]
     public void TheFirstRunIsAnInstallAndEachLaunchASessionWithTheLastExit() {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
         StartGame();
         Assert.Equal(1, CountEvents("App_Installed"));
         Dictionary<string, string> init = Logged("App_Init");
@@ -94,9 +97,16 @@ public class FlurryManagerTests : GameTest {
         // Game_State is opened for INTRO, then closed and opened again for COMBAT.
         Assert.Equal("COMBAT", Logged("Game_State")["Game State"]);
         Assert.Equal(2, CountEvents("Game_State"));
-        Assert.Single(FlurryAndroid.Events.FindAll(delegate(FlurryAndroid.LoggedEvent e) { return e.Name == "Game_State" && e.Ended; }));
+        FlurryAndroid.LoggedEvent ended = Assert.Single(FlurryAndroid.Events.FindAll(delegate(FlurryAndroid.LoggedEvent e) { return e.Name == "Game_State" && e.Ended; }));
+        Assert.Equal("INTRO", ended.Parameters["Game State"]);
 
-        Relaunch();
+        // The install date written in one language is read in another.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try {
+            Relaunch();
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal(1, CountEvents("App_Installed"));
         init = Logged("App_Init");
         Assert.Equal("2", init["User Session ID"]);

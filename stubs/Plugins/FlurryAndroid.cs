@@ -42,19 +42,27 @@ public static class FlurryAndroid {
         e.Name = eventName;
         e.Parameters = new Dictionary<string, string>(parameters);
         Events.Add(e);
+        Console.WriteLine("[Flurry] " + eventName + (isTimed ? " (timed)" : "") + " " + Describe(parameters));
+    }
+
+    public static void endTimedEvent(string eventName) {
+        endTimedEvent(eventName, new Dictionary<string, string>());
+    }
+
+    public static void endTimedEvent(string eventName, Dictionary<string, string> parameters) {
+        LoggedEvent e = new LoggedEvent();
+        e.Name = eventName;
+        e.Parameters = new Dictionary<string, string>(parameters);
+        e.Ended = true;
+        Events.Add(e);
+        Console.WriteLine("[Flurry] end " + eventName + " " + Describe(parameters));
+    }
+
+    private static string Describe(Dictionary<string, string> parameters) {
         List<string> pairs = new List<string>();
         foreach (KeyValuePair<string, string> p in parameters) {
             pairs.Add(p.Key + "=" + p.Value);
         }
-        Console.WriteLine("[Flurry] " + eventName + (isTimed ? " (timed)" : "") + " {" + string.Join(", ", pairs) + "}");
-    }
-
-    public static void endTimedEvent(string eventName) {
-        LoggedEvent e = new LoggedEvent();
-        e.Name = eventName;
-        e.Parameters = new Dictionary<string, string>();
-        e.Ended = true;
-        Events.Add(e);
-        Console.WriteLine("[Flurry] end " + eventName);
+        return "{" + string.Join(", ", pairs) + "}";
     }
 }
