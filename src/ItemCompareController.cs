@@ -74,14 +74,10 @@ public class ItemCompareController : MonoBehaviour {
 	private bool _fill = false;
 	public void SetWindowVisible(bool visible)
 	{
-		 Renderer[] array = _window.GetComponentsInChildren<Renderer>( true );
-        var index = 0;
-        while (index < array.Length)
-        {
-            Renderer ren = array[index];
-            ren.enabled = visible;
-            index++;
-        }
+		foreach(Renderer ren in _window.GetComponentsInChildren<Renderer>( true ))
+		{
+			ren.enabled = visible;
+		}
 	}
 	
 	public void Update()
