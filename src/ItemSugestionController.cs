@@ -138,24 +138,15 @@ public static class ItemSugestionController
 		
 		GetStoreElements(ref queryStore, fullStore);
 		
-		ArrayList selectedCandidates = new ArrayList();
-		ArrayList ownedItens = new ArrayList();
+		ArrayList selectedCandidates = ExtractStoreInformation(queryStore, type);
 		
-		selectedCandidates = ExtractStoreInformation(queryStore, type);
-		
-		ownedItens = ExtractPlayerInformation(playerProfile, type);
+		ArrayList ownedItens = ExtractPlayerInformation(playerProfile, type);
 		
 		ItemEquippable bestItemOwned = FindBestItemOwnedByPlayer(ownedItens);
 		
-		ItemEquippable recomendedItem = null;
+		ItemEquippable bestItem = FindBestItemOnStore(ref selectedCandidates);
 		
-		ItemEquippable bestItem = null;
-		
-		bestItem = FindBestItemOnStore(ref selectedCandidates);
-		
-		recomendedItem = bestItem;
-		
-		recomendedItem = FindRecomendedItem(selectedCandidates, recomendedItem, bestItemOwned);
+		ItemEquippable recomendedItem = FindRecomendedItem(selectedCandidates, bestItem, bestItemOwned);
 		
 		
 		float playerItem = bestItemOwned != null ? bestItemOwned.GetScore() : float.MinValue;
