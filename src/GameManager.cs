@@ -261,9 +261,9 @@ public class GameManager : MonoBehaviour {
 
         // Tenta localizar o LeagueMenu e avisa base nas mudanças
         if (inventoryChanged) {
-            GameObject lmc = GameObject.Find("EnemySelectionController");
-            if(lmc != null) {
-                EnemySelectionController esc = lmc.GetComponent<EnemySelectionController>();
+            GameObject enemySelectionObject = GameObject.Find("EnemySelectionController");
+            if(enemySelectionObject != null) {
+                EnemySelectionController esc = enemySelectionObject.GetComponent<EnemySelectionController>();
 
                 // Inventory Feedback
                 esc.UpdateCurrencies();
@@ -364,8 +364,8 @@ public class GameManager : MonoBehaviour {
 
         gameObject.AddComponent<GWalletBehavior>();
 
-        GameObject TapjoyAndroidManager = new GameObject("TapjoyAndroidManager");
-        TapjoyAndroidManager.AddComponent<global::TapjoyAndroidManager>();
+        GameObject tapjoyManagerObject = new GameObject("TapjoyAndroidManager");
+        tapjoyManagerObject.AddComponent<TapjoyAndroidManager>();
 
         ItemEquippable.StatToPower = _playerStatsTable.StatToPower;
 
@@ -781,16 +781,16 @@ public class GameManager : MonoBehaviour {
                         PopupManager.Instance.BringToTop();
                         break;
                     case State.PLAYER_STATUS:
-                        GameObject stc2 = GameObject.Find("StatsController");
-                        if (stc2 != null) {
-                            StatsController stc = stc2.GetComponent<StatsController>();
+                        GameObject statsObject = GameObject.Find("StatsController");
+                        if (statsObject != null) {
+                            StatsController stc = statsObject.GetComponent<StatsController>();
                             stc.Back();
                         }
                         break;
                     case State.COMBAT:
-                        GameObject cc2 = GameObject.Find("CombatController");
-                        if (cc2 != null) {
-                            combatController = cc2.GetComponent<CombatController>();
+                        GameObject combatObject = GameObject.Find("CombatController");
+                        if (combatObject != null) {
+                            combatController = combatObject.GetComponent<CombatController>();
                             GameObject pauseObject = combatController._pauseOverlay._optionsObject;
                             OptionsController optionsController = pauseObject.GetComponentInChildren<OptionsController>();
                             if (optionsController != null && optionsController.gameObject.active) {
