@@ -1191,12 +1191,7 @@ public class GameManager : MonoBehaviour {
         document.Version = 0;
 
         Save(document.Root, document);
-        if (document.Save(SaveFilePath)) {
-            return true;
-        }
-        else {
-            return false;
-        }
+        return document.Save(SaveFilePath);
     }
 
     [ContextMenu("Load Save Game")]
@@ -1347,16 +1342,13 @@ public class GameManager : MonoBehaviour {
     /// the first to qualify.
     /// </summary>
     bool PlayHavenCase2Defeats() {
-        bool case2Defeats = _fromDefeat
-                            && _playerProfile.TimesDefeatedOnTutorial > PlayHavenManagerWrapper.Instance.DefeatsInTutorialToShow
-                            && _leagueManager.IsInTutorial;
-
-        return case2Defeats;
+        return _fromDefeat
+               && _playerProfile.TimesDefeatedOnTutorial > PlayHavenManagerWrapper.Instance.DefeatsInTutorialToShow
+               && _leagueManager.IsInTutorial;
     }
 
     bool PlayHavenCaseEndOfTournament() {
-        bool case1Win = _leagueManager.TournamentEnd;
-        return case1Win;
+        return _leagueManager.TournamentEnd;
     }
 
     bool OpenFeintCaseEndOfTournament() {
@@ -1371,13 +1363,11 @@ public class GameManager : MonoBehaviour {
     }
 
     bool PlayHavenCaseLaunch() {
-        bool launch = _launch && _tutorialManager.FinishedStoreTutorial;
-        return launch;
+        return _launch && _tutorialManager.FinishedStoreTutorial;
     }
 
     bool PlayHavenCaseStoreLaunch() {
-        bool launch = _tutorialManager.FinishedStoreTutorial;
-        return launch;
+        return _tutorialManager.FinishedStoreTutorial;
     }
 
 #endregion
