@@ -756,14 +756,14 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
     private void UpdateSpecialAttackLevel()
     {
         // Get number of levels
-        int _levelsNumber = _playerCombatData.SpecialAttack.SpecialLevel.Length;
+        int levelsNumber = _playerCombatData.SpecialAttack.SpecialLevel.Length;
         // Check for max special attack point
-        if (_specialAttackPoints > _playerCombatData.SpecialAttack.SpecialLevel[_levelsNumber - 1].TotalPoints)
+        if (_specialAttackPoints > _playerCombatData.SpecialAttack.SpecialLevel[levelsNumber - 1].TotalPoints)
         {
-            _specialAttackPoints = _playerCombatData.SpecialAttack.SpecialLevel[_levelsNumber - 1].TotalPoints;
+            _specialAttackPoints = _playerCombatData.SpecialAttack.SpecialLevel[levelsNumber - 1].TotalPoints;
         }
         // Update special attack bar
-        for (int i = 0; i <= _levelsNumber; i++)
+        for (int i = 0; i <= levelsNumber; i++)
         {
             // First level
             if (i == 0)
@@ -774,7 +774,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                 }
             }
             // Last level
-            else if (i == _levelsNumber)
+            else if (i == levelsNumber)
             {
                 if (_specialAttackPoints == _playerCombatData.SpecialAttack.SpecialLevel[i - 1].TotalPoints)
                 {
@@ -794,32 +794,32 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
     private void UpdateSpecialAttackBar(int level)
     {
-        float _curPoints;
-        float _totalPoints;
+        float curPoints;
+        float totalPoints;
         
         // First level
         if (level == 0)
         {
-            _curPoints = SpecialAttackPoints;
+            curPoints = SpecialAttackPoints;
             // Example: with thresholds [10, 25, 45] and 30 points, the active slot is 2, so the
             // bar shows 5 of 20.
-            _totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level].TotalPoints;
+            totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level].TotalPoints;
         }
         // Last level
         else if (level == _playerCombatData.SpecialAttack.SpecialLevel.Length)
         {
             // A full bar reports a span equal to its total, so the bar shows 100%. This needs at
             // least two levels, because it indexes level - 2.
-            _curPoints = _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 2].TotalPoints;
-            _totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 2].TotalPoints;
+            curPoints = _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 2].TotalPoints;
+            totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 2].TotalPoints;
         }
         // In between levels
         else
         {
-            _curPoints = SpecialAttackPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints;
-            _totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints;
+            curPoints = SpecialAttackPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints;
+            totalPoints = _playerCombatData.SpecialAttack.SpecialLevel[level].TotalPoints - _playerCombatData.SpecialAttack.SpecialLevel[level - 1].TotalPoints;
         }
-        if (EventSpecialAttackPointsChangedHandler != null) EventSpecialAttackPointsChangedHandler(_curPoints, _totalPoints, level);
+        if (EventSpecialAttackPointsChangedHandler != null) EventSpecialAttackPointsChangedHandler(curPoints, totalPoints, level);
     }
 
 
@@ -833,7 +833,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
             if (IsAble())
             {
 
-                int _specialAttackLevel = 0;
+                int specialAttackLevel = 0;
 
                 // Verify special attack conditions
                 for (int j = 0; j < _playerCombatData.SpecialAttack.SpecialLevel.Length; j++)
@@ -846,7 +846,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                             // special-attack bar is refreshed to empty before the attack event
                             // fires.
                             SpecialAttackPoints = 0;
-                            _specialAttackLevel = j + 1;
+                            specialAttackLevel = j + 1;
                             break;
                         }
                     }
@@ -857,21 +857,21 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
                         if (SpecialAttackPoints >= _playerCombatData.SpecialAttack.SpecialLevel[j].TotalPoints)
                         {
                             SpecialAttackPoints = 0;
-                            _specialAttackLevel = j + 1;
+                            specialAttackLevel = j + 1;
                         }
                     }
                 }
 
-                if (_specialAttackLevel > 0)
+                if (specialAttackLevel > 0)
                 {
-                    if (EventSpecialAttack != null) EventSpecialAttack(_specialAttackLevel);
+                    if (EventSpecialAttack != null) EventSpecialAttack(specialAttackLevel);
 
                     if (_fsm.CurrentState != StateSpecialAttack)
                     {
                         _fsm.SetState(StateSpecialAttack);
                     }
 
-                    (_fsm.CurrentState as State).SpecialAttackLevel(_specialAttackLevel);
+                    (_fsm.CurrentState as State).SpecialAttackLevel(specialAttackLevel);
                 }
             }
         }
