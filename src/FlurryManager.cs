@@ -465,10 +465,10 @@ public class FlurryManager : MonoBehaviour {
 			_returnedFromPause = false;
 			
 			// Seconds spent in the background. _pauseStartTime was taken when the pause began.
-			int i = GetAbsoluteTimeInSeconds() - _pauseStartTime;
+			int secondsInBackground = GetAbsoluteTimeInSeconds() - _pauseStartTime;
 			
 			// too much time in background, we refresh the session
-			if (!_flurrySessionContinueTimeIAPInProgress && (i > _flurrySessionContinueTime)) {
+			if (!_flurrySessionContinueTimeIAPInProgress && (secondsInBackground > _flurrySessionContinueTime)) {
 				_startCondition = StartCondition.Resume;
 				
 				StartSession (_flurryApiKey);
@@ -2601,8 +2601,7 @@ public class FlurryManager : MonoBehaviour {
 	}
 	
 	private void LogIAPCompleted(StoreData storeData, BuyHelper.ScreenID screenId) {
-		string androidId = string.Empty;
-		androidId = "Android ID: " + storeData.IapCost.IapIdAndroid;
+		string androidId = "Android ID: " + storeData.IapCost.IapIdAndroid;
 		
 		Dictionary<string, string> newEventParams = new Dictionary<string, string>();
 		newEventParams.Add("User Session ID", _currentSession.ToString());
